@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TCPIPSAuto : TCPIPSend
+{
+	public TCPIPSAuto()
+	{
+		json.AddField("cmd","auto");
+	}
+}

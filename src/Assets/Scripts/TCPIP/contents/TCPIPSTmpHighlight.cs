@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TCPIPSTmpHighlight : TCPIPSend 
+{
+	public TCPIPSTmpHighlight(Backgammon backgaammon, int fromPoint) {
+		json.AddField("cmd", "highlight");
+		json.AddField("fromPoint", fromPoint);
+	}
+}
