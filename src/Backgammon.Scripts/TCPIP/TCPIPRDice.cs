@@ -7,7 +7,7 @@ public class TCPIPRDice : TCPIPRecv
     public string TurnID;
 
     public TCPIPRDice (JSONObject j) : base(j) {
-        ArrayList dice = json["dice"].list;
+        var dice = json["dice"].list;
         int d0 = (int)((JSONObject)dice[0]).n;
         int d1 = (int)((JSONObject)dice[1]).n;
 		string turn_id = json["turn"].str;

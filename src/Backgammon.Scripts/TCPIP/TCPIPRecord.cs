@@ -14,7 +14,7 @@ public class TCPIPRecord : TCPIPRecv
 
 	public TCPIPRecord(JSONObject j) : base(j)
 	{
-		ArrayList array = json["records"].list;
+		var array = json["records"].list;
 		for (int i = 0; i < array.Count; i++)
 		{
             JSONObject jso = array[i] as JSONObject;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
+using VelteVia;
 
 public class SceneManager : SingletonMonoBehaviour<SceneManager>
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Runtime.InteropServices;
+using VelteVia;
 
 public class SystemDataPlugin : SingletonMonoBehaviour<SystemDataPlugin> {
 

@@ -2,10 +2,8 @@ using System;
 using UnityEngine;
 using ExtensionsDelayAction;
 using VelteVia;
-using TJLibrary.HTTP;
 using System.Collections;
 using System.Collections.Generic;
-using TJLibrary;
 using UnityEngine.SocialPlatforms;
 
 public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate

@@ -125,7 +125,7 @@ public class MyInfoSettingPanel : MonoBehaviour {
 				string iconUrl = userData.GetIconURL ();
 				string snsId = userData.GetID ();
 				string api = WebServerEnvironment.API.SettingSnsSetting (icon_id, snsId, iconUrl);
-				new HTTPWWW().SimpleJSONGetURL ( api, delegate( VelteVia.JSONObject json ) {
+				new HTTPWWW().SimpleJSONGetURL ( api, delegate( JSONObject json ) {
 					ReloadCellIcon ( icon_id, avatarCells );
 					activateIcon();
 				});

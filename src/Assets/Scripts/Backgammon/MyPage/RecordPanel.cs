@@ -139,7 +139,7 @@ public class RecordPanel : MyPagePanel {
   }
 
   public void UpdateScrollButtons(JSONObject json) {
-    effectJsons = json.list;
+    effectJsons = new ArrayList(json.list);
     var count = effectJsons.Count;
     var used = 0;
     

@@ -180,7 +180,7 @@ public class MyInfoPanel : MyPagePanel {
 		}
 	}
 
-	public void update(VelteVia.JSONObject json)
+	public void update(JSONObject json)
 	{
 		if (json["result"].b) {
 			SingletonMonoBehaviour<NoticeManager>.Instance.SearchUsersInfoByIDs(new string[]{user_id}, UpdateStatus, null);

@@ -23,7 +23,7 @@ public class AchievementListResponse {
 	}
 	
 	public ArrayList All() {
-		return json.list;
+		return new ArrayList(json.list);
 	}
 	
 	public ArrayList Unreads() {

@@ -34,7 +34,7 @@ namespace WebServerEnvironment {
 			return PathCombine(HttpsHost(), path);
 		}
 		
-		public static string MakeSecurePath(string formated_path, string[] unescaped_values) {
+		public static string MakeSecurePath(string formated_path, params string[] unescaped_values) {
 			string[] escaped_values = unescaped_values.Select(value => WWW.EscapeURL(value)).ToArray();
 			return PathCombine(HttpsHost(), string.Format(formated_path, escaped_values));
 		}
@@ -47,7 +47,7 @@ namespace WebServerEnvironment {
 			return PathCombine(HttpHost(), path);
 		}
 		
-		public static string MakePath(string formated_path, string[] unescaped_values) {
+		public static string MakePath(string formated_path, params string[] unescaped_values) {
 			string[] escaped_values = unescaped_values.Select(value => WWW.EscapeURL(value)).ToArray();
 			return PathCombine(HttpHost(), string.Format(formated_path, escaped_values));
 		}

@@ -1,0 +1,18 @@
+// The player's scene registry: one builder per scene id (and per prefab Resources.Load asks for),
+// creating the GameObjects a scene file would hold with the real components and fields.
+using System.Collections;
+using UnityEngine;
+
+public static class Scenes {
+	// Builds the objects that live across scenes, registers the builders and loads the first scene.
+	public static void Start(int scene, Hashtable info) {
+		Register();
+		var managers = new GameObject("Managers");
+		Object.DontDestroyOnLoad(managers);
+		managers.AddComponent<SceneManager>();
+		SceneManager.Instance.LoadNewScene(scene, info);
+	}
+
+	public static void Register() {
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one process-wide loop: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests {
+	// Each test starts from an empty loop and its own PlayerPrefs folder, and ends everything it started.
+	public abstract class LoopTest : IDisposable {
+		protected LoopTest() {
+			var data = Path.Combine(Path.GetTempPath(), "backgammonace-tests-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("BACKGAMMONACE_DATA", data);
+			Loop.Reset();
+		}
+
+		public void Dispose() {
+			Loop.Reset();
+		}
+	}
+}
