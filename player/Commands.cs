@@ -1,4 +1,4 @@
-// The player's typed commands: click NAME, touch X Y, drag X1 Y1 X2 Y2, type NAME TEXT, url unity:..., wait SECONDS, screen, quit.
+// The player's typed commands: click NAME, touch X Y, drag X1 Y1 X2 Y2, type NAME TEXT, wait SECONDS, screen, quit.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -17,7 +17,17 @@ public class Commands {
 			switch (words[0]) {
 			case "quit": Quit = true; break;
 			case "wait": waitUntil = Time.time + Number(words[1]); break;
-			case "click": Click(Find(words[1])); break;
+			case "click":
+				if (!UICamera.Click(Find(words[1]))) { Console.WriteLine("click: " + words[1] + " does not take clicks now"); }
+				break;
+			case "touch": Report("touch", UICamera.Touch(Point(words, 1))); break;
+			case "drag": Report("drag", UICamera.Drag(Point(words, 1), Point(words, 3))); break;
+			case "type":
+				var input = Find(words[1]).GetComponent<UIInput>();
+				input.text = string.Join(" ", words.Skip(2));
+				input.Submit();
+				break;
+			case "screen": Console.Write(Screen()); break;
 			default: Console.WriteLine("unknown command: " + words[0]); break;
 			}
 		} catch (Exception e) {
@@ -27,14 +37,34 @@ public class Commands {
 
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-	// A GameObject by name, or by a path a/b/c from a root object.
+	static Vector3 Point(string[] words, int at) { return new Vector3(Number(words[at]), Number(words[at + 1]), 0); }
+
+	static void Report(string command, GameObject hit) {
+		Console.WriteLine(command + ": " + (hit == null ? "nothing there" : NGUITools.GetHierarchy(hit)));
+	}
+
+	// An active GameObject by name, or by a path a/b/c from a root object.
 	public static GameObject Find(string nameOrPath) {
 		var go = GameObject.Find(nameOrPath);
 		if (go == null) { throw new ArgumentException("no active object " + nameOrPath); }
 		return go;
 	}
 
-	public static void Click(GameObject go) {
-		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	// Every active label with its text, then every active sprite, texture and collider, with world positions.
+	public static string Screen() {
+		var lines = UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.gameObject.activeInHierarchy && l.enabled)
+			.Select(l => Line("label", l) + " \"" + l.text + "\"")
+			.Concat(UnityEngine.Object.FindObjectsOfType<UISprite>().Where(Shown).Select(s => Line("sprite", s)))
+			.Concat(UnityEngine.Object.FindObjectsOfType<UITexture>().Where(Shown).Select(t => Line("texture", t)))
+			.Concat(UnityEngine.Object.FindObjectsOfType<Collider>().Where(Shown).Select(c => Line("collider", c)));
+		return string.Concat(lines.OrderBy(l => l, StringComparer.Ordinal).Select(l => l + "\n"));
+	}
+
+	static bool Shown(Behaviour b) { return b.gameObject.activeInHierarchy && b.enabled; }
+	static bool Shown(Collider c) { return c.gameObject.activeInHierarchy && c.enabled; }
+
+	static string Line(string kind, Component c) {
+		var p = c.transform.position;
+		return string.Format(CultureInfo.InvariantCulture, "{0} {1} ({2:0.###}, {3:0.###})", kind, NGUITools.GetHierarchy(c.gameObject), p.x, p.y);
 	}
 }

@@ -10,9 +10,17 @@ public static class Scenes {
 		var managers = new GameObject("Managers");
 		Object.DontDestroyOnLoad(managers);
 		managers.AddComponent<SceneManager>();
+		// Singletons the game scene reaches from any scene (its per-scene ones, as GameBGM, are in its builder).
+		managers.AddComponent<LoginInfo>();
+		managers.AddComponent<CurrentUser>();
+		managers.AddComponent<PollingInformation>();
+		managers.AddComponent<NoticeManager>();
+		managers.AddComponent<Adverse>();
 		SceneManager.Instance.LoadNewScene(scene, info);
 	}
 
 	public static void Register() {
+		Loop.Scenes[3] = GameScene.Build;
+		GameScene.RegisterPrefabs();
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Xunit;
 
 namespace Tests {
@@ -365,9 +364,7 @@ namespace Tests {
 			var g = new Backgammon { Delegate = r };
 			g.StartGames(2, 1);
 			g.SetBestAction(2, "double", 0.7f);
-			var good = (TCPIPRBestAction.BestMove)RuntimeHelpers.GetUninitializedObject(typeof(TCPIPRBestAction.BestMove));
-			good.move = "13/11 6/5";
-			good.result = Backgammon.BestActionResult.GOOD;
+			var good = new TCPIPRBestAction.BestMove(new JSONObject("{\"m\":\"13/11 6/5\",\"e\":0.01,\"c\":\"g\"}"));
 			var moves = new List<TCPIPRBestAction.BestMove> { good };
 			g.SetBestAction(1, "13/11 6/5", 0.6f, moves);
 			Assert.Equal(new[] { "DidSetBestAction 2", "DidSetBestAction 1", "DidActiveBestAction True" }, r.Log.Skip(2));

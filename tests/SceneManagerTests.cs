@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using VelteVia;
 using Xunit;
+using Assert = Xunit.Assert;
 
 namespace Tests {
 	public class SceneManagerTests : LoopTest {

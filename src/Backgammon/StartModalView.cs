@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using VelteVia;
 
 public class StartModalView : MonoBehaviour
 {

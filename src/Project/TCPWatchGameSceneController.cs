@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using VelteVia;
 
 public class TCPWatchGameSceneController : TCPGameSceneController, CasinoWindow.CasinoWindowDelegate
 {
@@ -778,6 +779,14 @@ public class TCPWatchGameSceneController : TCPGameSceneController, CasinoWindow.
 		else if(first[1].EndsWith("*"))
 			return 1;
 		return 0;
+	}
+
+	// The move text sorted as CompareMoveStrings orders its parts.
+	private static string format_move(string move)
+	{
+		string[] moves = move.Split(' ');
+		Array.Sort(moves, CompareMoveStrings);
+		return string.Join(" ", moves);
 	}
 	void SetSlider(int index)
 	{

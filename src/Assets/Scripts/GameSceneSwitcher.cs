@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using WebServerEnvironment;
+using VelteVia;
 
 
 public class GameSceneSwitcher : MonoBehaviour {

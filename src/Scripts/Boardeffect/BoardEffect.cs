@@ -2,11 +2,13 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using VelteVia;
 
 public class BoardEffect : SingletonMonoBehaviour<BoardEffect>
 {
 	public enum Type{
 		PieceMove,
+		PieceMoveAce,
 		PieceOutline,
 		PiecesArea,
 		BGLine,
@@ -47,8 +49,9 @@ public class BoardEffect : SingletonMonoBehaviour<BoardEffect>
     int generateEffectCount;
 
     public int Set(Type type, Vector3 from, Vector3 to, float moveTime = 1, float effectTime = 1, bool autoDestroy = true,
-		Vector3? scale = null, Color? color = null, float lineWidth = 0)
+		Vector3? scale = null, Color? color = null, float lineWidth = 0, bool tmp = false, float delay = 0)
     {
+		autoDestroy |= tmp; // a temporary effect goes by itself after its time
         from = Utility.NGUIWorldToWorld(from);
         to = Utility.NGUIWorldToWorld(to);
 		if(scale == null)
@@ -64,6 +67,10 @@ public class BoardEffect : SingletonMonoBehaviour<BoardEffect>
 				generateEffectCount++;
 
 				effect.Set(from, to, moveTime, effectTime, autoDestroy, scale.Value, color == null ? Color.white : color.Value,lineWidth);
+				if (delay > 0) {
+					effect.gameObject.SetActive(false);
+					StartCoroutine(ShowLater(effect.gameObject, delay));
+				}
 
 				effects.Add(new EffectData(type, effect, generateEffectCount));
 				return generateEffectCount;
@@ -77,8 +84,13 @@ public class BoardEffect : SingletonMonoBehaviour<BoardEffect>
 	}
 
 	public int Set(Type type, Vector3 pos, float effectTime = 1, bool autoDestroy = false,
-		Vector3? scale = null, Color? color = null, float lineWidth = 0){
-		return Set(type, pos, pos, 0, effectTime, autoDestroy, scale, color, lineWidth);
+		Vector3? scale = null, Color? color = null, float lineWidth = 0, bool tmp = false, float delay = 0){
+		return Set(type, pos, pos, 0, effectTime, autoDestroy, scale, color, lineWidth, tmp, delay);
+	}
+
+	IEnumerator ShowLater(GameObject effect, float delay) {
+		yield return new WaitForSeconds(delay);
+		if (effect) effect.SetActive(true);
 	}
 
     public void Erase(int id, float time = -1)

@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using ExtensionsDelayAction;
-using sy.WebServer;
 using VelteVia;
 
 public class NoticeManager : SingletonMonoBehaviour<NoticeManager>, GameTCPIPDelegate, NoticeGameTCPIPDelegate {
@@ -50,7 +49,7 @@ public class NoticeManager : SingletonMonoBehaviour<NoticeManager>, GameTCPIPDel
 
 	private void Start () {
         SetupChallengeAcceptFromNotification(this.name, "CallbackChallengeAcceptFromNotification");
-        var env = sy.WebServer.WebServerEnvironment.App.EnvironmentJSONObject();
+        var env = WebServerEnvironment.App.EnvironmentJSONObject();
         tcpip.Initialize(env["tcpip_notice_host"].str, (int)env["tcpip_notice_port"].n);
         tcpip.ReconnectLimit = 0;
         tcpip.Delegate = this;

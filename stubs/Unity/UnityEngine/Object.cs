@@ -66,7 +66,9 @@ namespace UnityEngine {
 			GameObject root = Copy(srcRoot, map, pairs, made);
 			root.name = srcRoot.name + "(Clone)";
 			for (int i = 0; i < pairs.Count; i += 2) if (!(pairs[i] is Transform)) CopyFields(pairs[i], pairs[i + 1], map);
-			if (parent != null) root.transform.SetParent(parent, worldSpace, false);
+			Transform sr = srcRoot.transform, rt = root.transform;
+			if ((object)sr.par != null && parent == null) { rt.lp = sr.position; rt.lr = sr.rotation; rt.ls = sr.lossyScale; }
+			if (parent != null) rt.SetParent(parent, worldSpace, false);
 			if (setPose) { root.transform.position = pos; root.transform.rotation = rot; }
 			foreach (GameObject g in made) Loop.Activate(g);
 			return (Object)map[original];

@@ -580,7 +580,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
                 {
                     case Backgammon.ResultReason.TIMEOUT:
                     case Backgammon.ResultReason.RESIGN:
-                        tcpip.Send(new TCPIPSLose(backgammon, 0, reason == Backgammon.ResultReason.TIMEOUT ? TCPIPSLose.Kind.TIMEOUT : TCPIPSLose.Kind.RESIGN), true);
+                        tcpip.Send(new TCPIPSLose(backgammon, 0, reason == Backgammon.ResultReason.TIMEOUT ? TCPIPSLose.Kind.Timeout : TCPIPSLose.Kind.Resign), true);
                         break;
                     case Backgammon.ResultReason.DISCONNECT:
                         end.isUnknown = true;
@@ -1454,7 +1454,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
         else if (TCPIPRConnectionState.IsYourJson(json))
         {
             TCPIPRConnectionState ConState = new TCPIPRConnectionState(json);
-            if (ConState.state == TCPIPRConnectionState.State.CONNECT)
+            if (ConState.state == TCPIPRConnectionState.State.RECONNECT)
             {
                 gref.BlackConnectionStateSprite.SetActive(false);
             }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using Facebook.MiniJSON;
+using VelteVia;
 
 
 public class GPGSPlugin : SingletonMonoBehaviour<GPGSPlugin> {

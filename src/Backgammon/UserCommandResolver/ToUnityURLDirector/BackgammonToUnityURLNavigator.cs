@@ -29,9 +29,9 @@ public class BackgammonToUnityURLNavigator : ToUnityURLNavigator {
 			var challenge_id = q["challenge_id"] as string;
 		var game_mode_name = q["game_mode_name"] as string;
 			if (action == "accept_challenge") {
-				VelteVia.NoticeManager.Instance.AcceptChallenge(challenge_id, user_id, game_mode_name);
+				NoticeManager.Instance.AcceptChallenge(challenge_id, user_id, game_mode_name);
 			} else if (action == "reject_challenge") {
-				VelteVia.NoticeManager.Instance.RejectChallenge(challenge_id, user_id, game_mode_name, "reject");
+				NoticeManager.Instance.RejectChallenge(challenge_id, user_id, game_mode_name, "reject");
 			}
 			return true;
 		}

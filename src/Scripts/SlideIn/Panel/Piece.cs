@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System;
+using VelteVia;
 
 public class Piece : MonoBehaviour {
 	
@@ -189,7 +190,7 @@ public class Piece : MonoBehaviour {
 		Move(to, destroy, 0f, 0.5f, null, action);
 	}
 
-	public void Move(Vector3 to, bool destroy, float delay, float time, Action beforeAction, Action afterAction)
+	public void Move(Vector3 to, bool destroy, float delay, float time, Action beforeAction, Action afterAction = null)
 	{
 		willDestroy = destroy;
 		Hashtable arghash = new Hashtable();

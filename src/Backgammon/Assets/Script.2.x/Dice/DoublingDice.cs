@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using VelteVia;
 
 public class DoublingDice : MonoBehaviour
 {

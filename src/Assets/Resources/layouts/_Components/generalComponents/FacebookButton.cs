@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using VelteVia;
 
 //Facebook共有ボタン
 //SetMessage()で設定したメッセージを使う

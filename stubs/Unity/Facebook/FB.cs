@@ -1,0 +1,41 @@
+// Stand-in for the Facebook SDK for Unity (5.x/6.x API: FB, FBResult): nobody is ever logged in; every request answers with an error.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Facebook {
+	public delegate void FacebookDelegate(FBResult result);
+
+	public enum HttpMethod { GET, POST, DELETE }
+
+	public class FBResult {
+		public FBResult(string text, string error = null, Texture2D texture = null) { Text = text; Error = error; Texture = texture; }
+		public string Error { get; private set; }
+		public string Text { get; private set; }
+		public Texture2D Texture { get; private set; }
+	}
+
+	public static class FB {
+		/// <summary>The Error every sign-in, Graph API, feed and app request answers with.</summary>
+		public const string NotAvailable = "Facebook is not available here";
+		public static bool IsLoggedIn { get { return false; } }
+		public static string AccessToken { get { return ""; } }
+		public static bool IsInitialized { get; private set; }
+
+		public static void Init(Action onInitComplete) { IsInitialized = true; if (onInitComplete != null) onInitComplete(); }
+		public static void Login(string scope = "", FacebookDelegate callback = null) { Fail(callback); }
+		public static void Logout() { }
+		public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null) { Fail(callback); }
+		public static void Feed(string toId = "", string link = "", string linkName = "", string linkCaption = "", string linkDescription = "",
+				string picture = "", string mediaSource = "", string actionName = "", string actionLink = "", FacebookDelegate callback = null) { Fail(callback); }
+		public static void AppRequest(string message, string[] to = null, List<object> filters = null, string[] excludeIds = null,
+				int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null) { Fail(callback); }
+
+		static void Fail(FacebookDelegate callback) { if (callback != null) callback(new FBResult("", NotAvailable)); }
+	}
+}
+
+// The SDK's JSON helper; the game imports the namespace but calls nothing in it (a type keeps the namespace in the assembly).
+namespace Facebook.MiniJSON {
+	public static class Json { }
+}
