@@ -14,7 +14,7 @@ public static class Scenes {
 		managers.AddComponent<LoginInfo>();
 		managers.AddComponent<CurrentUser>();
 		managers.AddComponent<PollingInformation>();
-		managers.AddComponent<NoticeManager>();
+		GameScene.Set(managers.AddComponent<NoticeManager>(), "tcpip", managers.AddComponent<NoticeGameTCPIP>());
 		managers.AddComponent<Adverse>();
 		SceneManager.Instance.LoadNewScene(scene, info);
 	}
