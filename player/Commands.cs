@@ -50,11 +50,12 @@ public class Commands {
 		return go;
 	}
 
-	// Every active label with its text, then every active sprite, texture and collider, with world positions.
+	// Every active label with its text, sprite (with its sprite name), thrown die (with its number), texture and collider, at its world position.
 	public static string Screen() {
 		var lines = UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.gameObject.activeInHierarchy && l.enabled)
 			.Select(l => Line("label", l) + " \"" + l.text + "\"")
-			.Concat(UnityEngine.Object.FindObjectsOfType<UISprite>().Where(Shown).Select(s => Line("sprite", s)))
+			.Concat(UnityEngine.Object.FindObjectsOfType<UISprite>().Where(Shown).Select(s => Line("sprite", s) + (string.IsNullOrEmpty(s.spriteName) ? "" : " [" + s.spriteName + "]")))
+			.Concat(UnityEngine.Object.FindObjectsOfType<DiceEffect>().Where(d => d.gameObject.activeInHierarchy && d.Number > 0).Select(d => Line("dice", d) + " " + d.Number))
 			.Concat(UnityEngine.Object.FindObjectsOfType<UITexture>().Where(Shown).Select(t => Line("texture", t)))
 			.Concat(UnityEngine.Object.FindObjectsOfType<Collider>().Where(Shown).Select(c => Line("collider", c)));
 		return string.Concat(lines.OrderBy(l => l, StringComparer.Ordinal).Select(l => l + "\n"));

@@ -9,14 +9,17 @@ using Xunit;
 namespace Tests {
 	// Each test starts from an empty loop and its own PlayerPrefs folder, and ends everything it started.
 	public abstract class LoopTest : IDisposable {
+		readonly string data;
+
 		protected LoopTest() {
-			var data = Path.Combine(Path.GetTempPath(), "backgammonace-tests-" + Guid.NewGuid().ToString("N"));
+			data = Path.Combine(Path.GetTempPath(), "backgammonace-tests-" + Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("BACKGAMMONACE_DATA", data);
 			Loop.Reset();
 		}
 
 		public void Dispose() {
 			Loop.Reset();
+			if (Directory.Exists(data)) { Directory.Delete(data, true); }
 		}
 	}
 }
