@@ -55,10 +55,18 @@ public class Commands {
 		var lines = UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.gameObject.activeInHierarchy && l.enabled)
 			.Select(l => Line("label", l) + " \"" + l.text + "\"")
 			.Concat(UnityEngine.Object.FindObjectsOfType<UISprite>().Where(Shown).Select(s => Line("sprite", s) + (string.IsNullOrEmpty(s.spriteName) ? "" : " [" + s.spriteName + "]")))
-			.Concat(UnityEngine.Object.FindObjectsOfType<DiceEffect>().Where(d => d.gameObject.activeInHierarchy && d.Number > 0).Select(d => Line("dice", d) + " " + d.Number))
+			.Concat(UnityEngine.Object.FindObjectsOfType<DiceEffect>().Where(OnBoard).Select(d => Line("dice", d) + " " + d.Number))
 			.Concat(UnityEngine.Object.FindObjectsOfType<UITexture>().Where(Shown).Select(t => Line("texture", t)))
 			.Concat(UnityEngine.Object.FindObjectsOfType<Collider>().Where(Shown).Select(c => Line("collider", c)));
 		return string.Concat(lines.OrderBy(l => l, StringComparer.Ordinal).Select(l => l + "\n"));
+	}
+
+	// A die counts once it lies on the board (dismissed dice are thrown off it).
+	static bool OnBoard(DiceEffect d) {
+		var board = UnityEngine.Object.FindObjectOfType<Board>();
+		if (board == null || !d.gameObject.activeInHierarchy || d.Number <= 0) { return false; }
+		var p = d.transform.position;
+		return board.GetComponent<Collider>().bounds.Contains(new Vector3(p.x, p.y, board.transform.position.z));
 	}
 
 	static bool Shown(Behaviour b) { return b.gameObject.activeInHierarchy && b.enabled; }
