@@ -65,11 +65,13 @@ public class BotTests {
 	}
 
 	[Fact]
-	public void RollOrDoubleRollsWithoutCubeAccess()
+	public void CubeDecisionsFollowThePositionAndTheCubeOwner()
 	{
 		int[] b = Board("0:14 1:1"), w = Board("13:15");
 		var bot = Bot(100);
 		Assert.Equal("double", bot.RollOrDouble(b, w, 0, 1));
 		Assert.Equal("roll", bot.RollOrDouble(b, w, 2, 1));
+		Assert.Equal("take", bot.TakeOrPass(b, w, 0));
+		Assert.NotEqual("take", bot.TakeOrPass(w, b, 0));
 	}
 }
