@@ -17,9 +17,19 @@ namespace Tests {
 			Loop.Reset();
 		}
 
-		public void Dispose() {
+		public virtual void Dispose() {
 			Loop.Reset();
 			if (Directory.Exists(data)) { Directory.Delete(data, true); }
+		}
+	}
+
+	// A LoopTest with the server stand-in running in this process on current_environment.txt's ports.
+	public abstract class ServerTest : LoopTest {
+		protected readonly BackgammonServer.Server Server = BackgammonServer.Server.Start();
+
+		public override void Dispose() {
+			base.Dispose();
+			Server.Dispose();
 		}
 	}
 }
