@@ -33,6 +33,8 @@ namespace UnityEngine {
 			Loop.RefreshTree(this);
 		}
 		public bool CompareTag(string tag) { return tagName == tag; }
+		/// <summary>A prefab asset is in no scene.</summary>
+		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(!asset); } }
 
 		internal void Attach(Component c) {
 			c.go = this;
@@ -119,5 +121,13 @@ namespace UnityEngine {
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+	}
+}
+
+namespace UnityEngine.SceneManagement {
+	public struct Scene {
+		readonly bool valid;
+		internal Scene(bool valid) { this.valid = valid; }
+		public bool IsValid() { return valid; }
 	}
 }

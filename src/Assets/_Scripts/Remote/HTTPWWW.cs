@@ -20,6 +20,15 @@ public class HTTPWWW {
 		Runner().StartCoroutine(Get(url, callback));
 	}
 
+	// The plain request: no retry, the callback gets the WWW as it ended.
+	public void SimpleGetURL(string url, Action<WWW> callback) {
+		GetURL(url, callback);
+	}
+
+	public void SimpleJSONGetURL(string url, Action<JSONObject> callback) {
+		GetURL(url, www => { if (string.IsNullOrEmpty(www.error) && callback != null) { callback(new JSONObject(www.text)); } });
+	}
+
 	public void GetImage(string url, Action<Texture2D> callback) {
 		GetURL(url, www => { if (string.IsNullOrEmpty(www.error) && callback != null) { callback(www.texture); } });
 	}
@@ -51,6 +60,16 @@ public class HTTPWWW {
 			File.WriteAllBytes(cached, www.bytes);
 		}
 		if (callback != null) { callback(www); }
+	}
+
+	public static void RemoveCache(string url) {
+		File.Delete(CachePath(url));
+	}
+
+	public static void RemoveOldCache(DateTime before) {
+		foreach (var file in Directory.GetFiles(CacheFolder())) {
+			if (File.GetLastWriteTimeUtc(file) < before) { File.Delete(file); }
+		}
 	}
 
 	static string CacheFolder() {

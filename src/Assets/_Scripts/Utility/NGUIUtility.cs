@@ -14,4 +14,24 @@ public static class NGUIUtility {
 		child.transform.localScale = scale;
 		child.transform.localPosition = position;
 	}
+
+	public static void DestroyAllChildren(GameObject parent) {
+		foreach (Transform child in parent.transform) {
+			Object.Destroy(child.gameObject);
+		}
+		parent.transform.DetachChildren();
+	}
+
+	// The index-th cell of a grid: the child there, else a new one from the prefab.
+	public static GameObject GetCell(GameObject cellPrefab, GameObject gridObject, int index) {
+		if (index < gridObject.transform.childCount) {
+			return gridObject.transform.GetChild(index).gameObject;
+		}
+		return NGUITools.AddChild(gridObject, cellPrefab);
+	}
+
+	// A placeholder shown while an image loads.
+	public static Texture InvisibleTexture() {
+		return new Texture2D(1, 1);
+	}
 }
