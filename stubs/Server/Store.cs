@@ -12,11 +12,21 @@ namespace BackgammonServer {
 		public string id, name, password, uuid, session;
 		public int money = 10000, rating = 1500;
 		public double level = 1;
+		public List<string> follows = new List<string>(); // ids this user follows
+	}
+
+	// A game of the game server, running or finished: its messages in order, as watchers and replays receive them.
+	public partial class GameRecord {
+		public string id, mode, white, black, winner;
+		public bool running = true;
+		public DateTime start = DateTime.UtcNow;
+		public List<string> records = new List<string>();
 	}
 
 	public partial class Store {
 		public string private_key;
 		public List<User> users = new List<User>();
+		public List<GameRecord> games = new List<GameRecord>();
 		int nextId;
 
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
