@@ -19,11 +19,18 @@ namespace CielaSpike {
 			bool background = true;
 			while (true) {
 				if (background) {
+					// Counted as a load in flight, so frames stepped without sleeping wait for the worker as they wait for a WWW.
+					System.Threading.Interlocked.Increment(ref Loop.wwwInFlight);
 					var step = Task.Run(() => {
-						while (routine.MoveNext()) {
-							if (routine.Current == Ninja.JumpToUnity) { return true; }
+						try {
+							while (routine.MoveNext()) {
+								if (routine.Current == Ninja.JumpToUnity) { return true; }
+							}
+							return false;
+						} finally {
+							System.Threading.Interlocked.Decrement(ref Loop.wwwInFlight);
+							Loop.Wake();
 						}
-						return false;
 					});
 					while (!step.IsCompleted) { yield return null; }
 					if (!step.Result) { yield break; }
