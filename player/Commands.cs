@@ -1,4 +1,4 @@
-// The player's typed commands: click NAME, touch X Y, drag X1 Y1 X2 Y2, type NAME TEXT, wait SECONDS, screen, quit.
+// The player's typed commands: click NAME, touch X Y, drag X1 Y1 X2 Y2, type NAME TEXT, wait SECONDS, screen, back, quit.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -28,11 +28,20 @@ public class Commands {
 				input.Submit();
 				break;
 			case "screen": Console.Write(Screen()); break;
+			case "back": Back(); break;
 			default: Console.WriteLine("unknown command: " + words[0]); break;
 			}
 		} catch (Exception e) {
 			Console.WriteLine(words[0] + ": " + e.Message);
 		}
+	}
+
+	// The phone's Back key, pressed for one frame.
+	public static void Back() {
+		Application.platform = RuntimePlatform.Android;
+		Input.SetKey(KeyCode.Escape, true);
+		Loop.Step(1f / 30f);
+		Input.SetKey(KeyCode.Escape, false);
 	}
 
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

@@ -14,13 +14,17 @@ public static class Scenes {
 		managers.AddComponent<LoginInfo>();
 		managers.AddComponent<CurrentUser>();
 		managers.AddComponent<PollingInformation>();
+		// The device's country, as a phone's native plug-in reports it.
+		managers.AddComponent<SystemDataPlugin>().SetCountryCode(System.Globalization.RegionInfo.CurrentRegion.ThreeLetterISORegionName);
 		GameScene.Set(managers.AddComponent<NoticeManager>(), "tcpip", managers.AddComponent<NoticeGameTCPIP>());
 		managers.AddComponent<Adverse>();
 		SceneManager.Instance.LoadNewScene(scene, info);
 	}
 
 	public static void Register() {
+		Loop.Scenes[1] = OpeningScene.Build;
 		Loop.Scenes[3] = GameScene.Build;
 		GameScene.RegisterPrefabs();
+		OpeningScene.RegisterPrefabs();
 	}
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using VelteVia;
 
 public class BGEffectCube : BGEffectBase
 {

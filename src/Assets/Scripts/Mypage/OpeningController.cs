@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using VelteVia;
+using ExtensionsDelayAction;
 
 public class OpeningController : MonoBehaviour
 {
@@ -577,7 +578,7 @@ public class OpeningController : MonoBehaviour
 	}
 	#endregion
 
-	private class OpeningToUnityURLNavigator : BGToUnityURLNavigator {
+	private class OpeningToUnityURLNavigator : BackgammonToUnityURLNavigator {
 		OpeningController controller;
 
 		public OpeningToUnityURLNavigator (OpeningController controller) : base() {
@@ -594,7 +595,7 @@ public class OpeningController : MonoBehaviour
 
 
 		protected override void CompleteGetProductData(string callback_url, string productsJson) {
-			new Alert ().Show ("Error", productsJson, new string[]{ "OK" });
+			new Alert ().Show ("Error", productsJson, new string[]{ "OK" }, null);
 		}
     }
 

@@ -2,9 +2,12 @@
 using UnityEngine;
 
 public static class MyMath {
-	// Cubic Bezier curve through the four control points, t in 0..1.
+	// Bezier curve over the control points (a line for two, cubic for four), t in 0..1.
 	public static Vector3 BezierCurve(float t, ref Vector3[] controlPoints) {
-		float u = 1 - t;
-		return u * u * u * controlPoints[0] + 3 * u * u * t * controlPoints[1] + 3 * u * t * t * controlPoints[2] + t * t * t * controlPoints[3];
+		var p = (Vector3[])controlPoints.Clone();
+		for (int n = p.Length - 1; n > 0; n--) {
+			for (int i = 0; i < n; i++) { p[i] = (1 - t) * p[i] + t * p[i + 1]; }
+		}
+		return p[0];
 	}
 }

@@ -1,4 +1,4 @@
-// Conversions between the NGUI camera's world and the board camera's world.
+// Conversions between the NGUI camera's world and the board camera's world; random colors for the background effects.
 using UnityEngine;
 
 public static class Utility {
@@ -9,5 +9,9 @@ public static class Utility {
 		var converted = world.ScreenToWorldPoint(ngui.WorldToScreenPoint(position));
 		converted.z = position.z;
 		return converted;
+	}
+
+	public static Color RandomColor(float alpha) {
+		return new Color(Random.value, Random.value, Random.value, alpha);
 	}
 }
