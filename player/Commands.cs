@@ -1,4 +1,4 @@
-// The player's typed commands: click NAME, touch X Y, drag X1 Y1 X2 Y2, type NAME TEXT, wait SECONDS, screen, quit.
+// The player's typed commands: click NAME, touch X Y, drag X1 Y1 X2 Y2, type NAME TEXT, url unity:..., wait SECONDS, screen, quit.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -27,6 +27,7 @@ public class Commands {
 				input.text = string.Join(" ", words.Skip(2));
 				input.Submit();
 				break;
+			case "url": UnityEngine.Object.FindObjectOfType<UniWebView>().Follow(words[1]); break;
 			case "screen": Console.Write(Screen()); break;
 			default: Console.WriteLine("unknown command: " + words[0]); break;
 			}
@@ -50,14 +51,16 @@ public class Commands {
 		return go;
 	}
 
-	// Every active label with its text, sprite (with its sprite name), thrown die (with its number), texture and collider, at its world position.
+	// Every active label with its text, sprite (with its sprite name), thrown die (with its number), texture and collider, at its world position;
+	// a shown web view's url and page.
 	public static string Screen() {
 		var lines = UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.gameObject.activeInHierarchy && l.enabled)
 			.Select(l => Line("label", l) + " \"" + l.text + "\"")
 			.Concat(UnityEngine.Object.FindObjectsOfType<UISprite>().Where(Shown).Select(s => Line("sprite", s) + (string.IsNullOrEmpty(s.spriteName) ? "" : " [" + s.spriteName + "]")))
 			.Concat(UnityEngine.Object.FindObjectsOfType<DiceEffect>().Where(OnBoard).Select(d => Line("dice", d) + " " + d.Number))
 			.Concat(UnityEngine.Object.FindObjectsOfType<UITexture>().Where(Shown).Select(t => Line("texture", t)))
-			.Concat(UnityEngine.Object.FindObjectsOfType<Collider>().Where(Shown).Select(c => Line("collider", c)));
+			.Concat(UnityEngine.Object.FindObjectsOfType<Collider>().Where(Shown).Select(c => Line("collider", c)))
+			.Concat(UnityEngine.Object.FindObjectsOfType<UniWebView>().Where(w => w.shown).Select(w => "webview " + w.url + "\n" + w.text));
 		return string.Concat(lines.OrderBy(l => l, StringComparer.Ordinal).Select(l => l + "\n"));
 	}
 

@@ -16,10 +16,15 @@ public static class Scenes {
 		managers.AddComponent<PollingInformation>();
 		GameScene.Set(managers.AddComponent<NoticeManager>(), "tcpip", managers.AddComponent<NoticeGameTCPIP>());
 		managers.AddComponent<Adverse>();
+		// The web view that outlives its scenes, and the SNS sign-ins (TwitterPlugin also runs the sign-up requests).
+		managers.AddComponent<SingleWebViewObject>();
+		managers.AddComponent<FacebookPlugin>();
+		managers.AddComponent<TwitterPlugin>();
 		SceneManager.Instance.LoadNewScene(scene, info);
 	}
 
 	public static void Register() {
+		Loop.Scenes[0] = Loop.Scenes[2] = WebScene.Build;
 		Loop.Scenes[3] = GameScene.Build;
 		GameScene.RegisterPrefabs();
 	}

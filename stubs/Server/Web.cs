@@ -30,6 +30,7 @@ namespace BackgammonServer {
 		public Web(Server server, int port) {
 			this.server = server;
 			// Each part of the server adds its routes here.
+			AddAccountRoutes();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
 			Task.Run(Listen);
@@ -52,7 +53,7 @@ namespace BackgammonServer {
 				var request = new Request {
 					Path = context.Request.Url.AbsolutePath.Trim('/'),
 					Query = HttpUtility.ParseQueryString(context.Request.Url.Query),
-					Body = body.Length > 0 && body.TrimStart().StartsWith("{") ? JsonNode.Parse(body) : null,
+					Body = body.Length > 0 && body.TrimStart().StartsWith("{") ? new JsonObject(JsonSerializer.Deserialize<Dictionary<string, JsonNode>>(body)) : null, // a repeated key counts once, last (the game sends app_name twice)
 				};
 				object answer;
 				lock (Store) {

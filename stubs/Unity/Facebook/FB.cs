@@ -1,6 +1,8 @@
-// Stand-in for the Facebook SDK for Unity (5.x/6.x API: FB, FBResult): nobody is ever logged in; every request answers with an error.
+// Stand-in for the Facebook SDK for Unity (5.x/6.x API: FB, FBResult): the device's account is the one BACKGAMMONACE_FACEBOOK_USER
+// names (id:name); without it a login is cancelled. Login and "/me" answer for that account; every other request answers with an error.
 using System;
 using System.Collections.Generic;
+using System.Text.Json;
 using UnityEngine;
 
 namespace Facebook {
@@ -16,16 +18,24 @@ namespace Facebook {
 	}
 
 	public static class FB {
-		/// <summary>The Error every sign-in, Graph API, feed and app request answers with.</summary>
+		/// <summary>The Error every other Graph API request, feed and app request answers with.</summary>
 		public const string NotAvailable = "Facebook is not available here";
-		public static bool IsLoggedIn { get { return false; } }
+		public const string Cancelled = "Facebook login cancelled";
+		static string[] User { get { var u = Environment.GetEnvironmentVariable("BACKGAMMONACE_FACEBOOK_USER"); return string.IsNullOrEmpty(u) ? null : u.Split(new[] { ':' }, 2); } }
+		public static bool IsLoggedIn { get { return User != null; } }
 		public static string AccessToken { get { return ""; } }
 		public static bool IsInitialized { get; private set; }
 
 		public static void Init(Action onInitComplete) { IsInitialized = true; if (onInitComplete != null) onInitComplete(); }
-		public static void Login(string scope = "", FacebookDelegate callback = null) { Fail(callback); }
+		public static void Login(string scope = "", FacebookDelegate callback = null) { if (callback != null) callback(IsLoggedIn ? new FBResult("{}") : new FBResult("", Cancelled)); }
 		public static void Logout() { }
-		public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null) { Fail(callback); }
+		public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null) {
+			var u = User;
+			if (callback == null) { return; }
+			if (u == null) { callback(new FBResult("", Cancelled)); }
+			else if (query == "/me") { callback(new FBResult(JsonSerializer.Serialize(new Dictionary<string, string> { { "id", u[0] }, { "name", u[1] }, { "first_name", u[1] } }))); }
+			else { Fail(callback); }
+		}
 		public static void Feed(string toId = "", string link = "", string linkName = "", string linkCaption = "", string linkDescription = "",
 				string picture = "", string mediaSource = "", string actionName = "", string actionLink = "", FacebookDelegate callback = null) { Fail(callback); }
 		public static void AppRequest(string message, string[] to = null, List<object> filters = null, string[] excludeIds = null,

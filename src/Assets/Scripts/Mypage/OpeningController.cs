@@ -577,7 +577,7 @@ public class OpeningController : MonoBehaviour
 	}
 	#endregion
 
-	private class OpeningToUnityURLNavigator : BGToUnityURLNavigator {
+	private class OpeningToUnityURLNavigator : BackgammonToUnityURLNavigator {
 		OpeningController controller;
 
 		public OpeningToUnityURLNavigator (OpeningController controller) : base() {
