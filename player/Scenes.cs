@@ -22,5 +22,6 @@ public static class Scenes {
 	public static void Register() {
 		Loop.Scenes[3] = GameScene.Build;
 		GameScene.RegisterPrefabs();
+		MyPageScene.Register();
 	}
 }

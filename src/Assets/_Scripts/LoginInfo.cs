@@ -16,7 +16,7 @@ public class LoginInfo : SingletonMonoBehaviour<LoginInfo> {
 	}
 
 	public bool IsYourID(string userId) {
-		return IsLogin() && id == userId;
+		return IsLogin() && (userId == null || id == userId); // my page is loaded without a user_id
 	}
 
 	public void SaveLoginInfo(string id, string password, string sessionId) {

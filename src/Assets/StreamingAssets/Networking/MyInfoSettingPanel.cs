@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using VelteVia;
 
 public class MyInfoSettingPanel : MonoBehaviour {
 
@@ -185,7 +186,7 @@ public class MyInfoSettingPanel : MonoBehaviour {
 		NGUIUtility.DestroyAllChildren( CountryGrid.gameObject );
 		int index = 0;
 		foreach(JSONObject countryJson in countryJSON["all_countries"].list) {
-			GameObject CountryCellObj = NGUIUtility.GetCell( CountryCellPrefab, CountryGrid.gameObject, index);
+			GameObject CountryCellObj = NGUIUtility.GetCell( CountryCellPrefab, CountryGrid.gameObject, index++);
 			CountryCellObj.GetComponent<CountryCell>().SetData( countryJson, delegate( JSONObject flag_json ) {
 				string iso3166 = flag_json["alpha-3"].str;
 				string name = flag_json["name"].str;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using VelteVia;
 
 public class MyPageController : MonoBehaviour {
 	[SerializeField]
@@ -41,7 +42,7 @@ public class MyPageController : MonoBehaviour {
 		WebServerEnvironment.App.LoadSource();
 		BackgammonBGM.PlayMyPage(SingletonMonoBehaviour<GameBGM>.Instance);
 		
-		VelteVia.NoticeManager.Instance.SetState("mypage");
+		NoticeManager.Instance.SetState("mypage");
 		
 		foreach (GameObject go in ActiveObjects) {
 			go.SetActive (true);
@@ -54,7 +55,7 @@ public class MyPageController : MonoBehaviour {
 			}
 		}
 
-		if (user_id == null || (user_id == VelteVia.LoginInfo.Instance.id)) {
+		if (user_id == null || (user_id == LoginInfo.Instance.id)) {
 			myTabSprites.gameObject.SetActive (true);
 			otherTabSprites.gameObject.SetActive (false);
 			tabSprites = myTabSprites;

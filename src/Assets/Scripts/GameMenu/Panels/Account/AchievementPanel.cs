@@ -48,7 +48,7 @@ public class AchievementPanel : MyPagePanel
 	void SetGames(AchievementListResponse response)
 	{
 		var index = 0;
-		foreach(var json in response.All()) {
+		foreach(JSONObject json in response.All()) {
 			GetCell(json, index);
 			index++;
 		}
