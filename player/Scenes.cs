@@ -31,5 +31,6 @@ public static class Scenes {
 		Loop.Scenes[3] = GameScene.Build;
 		GameScene.RegisterPrefabs();
 		OpeningScene.RegisterPrefabs();
+		MyPageScene.Register();
 	}
 }

@@ -1,12 +1,10 @@
 // Stand-in for the maker's web server, the part the title (scene 1) reads: user_info (the polled home status),
-// achievements and their reading, the live games, preloads, user icons and icon info, the news page and the today bonus slot.
+// achievements and their reading, the live games (and the replay list's cells), preloads, the news page and the today bonus slot.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Text;
+using System.Text.Json.Nodes;
 
 namespace BackgammonServer {
 	public class Achievement {
@@ -39,8 +37,6 @@ namespace BackgammonServer {
 			};
 			routes["games/live_game"] = r => r.User == null ? null : Store.games.Where(g => g.running).Select(GameCell).ToList();
 			routes["preload_urls"] = r => new string[0]; // the store names no images to fetch ahead
-			routes["users/icon"] = r => Store.ById(r["user_id"]) == null ? null : Png(int.Parse(r["user_id"]));
-			routes["users/icon_info"] = r => Store.ById(r["user_id"]) == null ? null : new { special_background = false };
 			routes["news/index"] = r => {
 				if (r.User == null) { return null; }
 				r.User.newsRead = Store.news.Count;
@@ -80,44 +76,14 @@ namespace BackgammonServer {
 			return Math.Max(0, (int)(user.bonusAt.AddDays(1) - DateTime.UtcNow).TotalSeconds);
 		}
 
-		// A game as ReplayCell shows it: white on the left.
+		// A game as ReplayCell shows it: white on the left, the ratings as the game started.
 		object GameCell(GameRecord g) {
-			Func<string, object> player = id => new { sid = id, format_name = Store.ById(id)?.name ?? string.Empty, format_rating = string.Empty + Store.ById(id)?.rating };
+			var start = g.records.Select(l => JsonNode.Parse(l)).FirstOrDefault(j => (string)j["cmd"] == "game_start");
+			Func<string, object> player = id => new { sid = id, format_name = Store.ById(id)?.name ?? string.Empty, format_rating = string.Empty + start?["data"]?[id]?["rating"] };
 			return new {
 				game_id = g.id, white_win = g.winner != null && g.winner == g.white, black_win = g.winner != null && g.winner == g.black,
 				format_time = g.start.ToString("yyyy/MM/dd HH:mm"), exhibition = false, white_user = player(g.white), black_user = player(g.black),
 			};
 		}
-
-		// A user's icon: a 32x32 PNG of a color of their own.
-		static byte[] Png(int id) {
-			var pixels = new MemoryStream();
-			using (var z = new ZLibStream(pixels, CompressionLevel.Fastest, true)) {
-				for (int y = 0; y < 32; y++) {
-					z.WriteByte(0);
-					for (int x = 0; x < 32; x++) { z.Write(new[] { (byte)(id * 97), (byte)(id * 57), (byte)(id * 31) }); }
-				}
-			}
-			var png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-			Chunk(png, "IHDR", new byte[] { 0, 0, 0, 32, 0, 0, 0, 32, 8, 2, 0, 0, 0 });
-			Chunk(png, "IDAT", pixels.ToArray());
-			Chunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
-		static void Chunk(Stream png, string type, byte[] data) {
-			byte[] body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-			uint crc = 0xFFFFFFFF;
-			foreach (byte b in body) {
-				crc ^= b;
-				for (int k = 0; k < 8; k++) { crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1))); }
-			}
-			png.Write(BigEndian((uint)data.Length));
-			png.Write(body);
-			png.Write(BigEndian(~crc));
-		}
-
-		static byte[] BigEndian(uint n) { return new[] { (byte)(n >> 24), (byte)(n >> 16), (byte)(n >> 8), (byte)n }; }
 	}
 }

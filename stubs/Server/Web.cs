@@ -32,6 +32,7 @@ namespace BackgammonServer {
 			// Each part of the server adds its routes here.
 			AddTitleRoutes();
 			AddAccountRoutes();
+			AddMyPageRoutes();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
 			Task.Run(Listen);
