@@ -21,6 +21,8 @@ public static class Scenes {
 
 	public static void Register() {
 		Loop.Scenes[3] = GameScene.Build;
+		Loop.Scenes[7] = FriendScene.Build;
 		GameScene.RegisterPrefabs();
+		FriendScene.RegisterPrefabs();
 	}
 }

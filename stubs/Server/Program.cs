@@ -20,11 +20,13 @@ namespace BackgammonServer {
 		public static Server Start(string environmentFile = null) {
 			var server = new Server(environmentFile ?? DefaultEnvironmentFile());
 			server.web = new Web(server, new Uri((string)server.Environment["http_host"]).Port);
+			server.notice = new Notice(server.Store, (int)server.Environment["tcpip_notice_port"]);
 			return server;
 		}
 
 		public void Dispose() {
 			web.Dispose();
+			notice.Dispose();
 		}
 
 		// current_environment.txt of the game beside this folder: stubs/Server -> src/Assets/Resources.
@@ -40,6 +42,8 @@ namespace BackgammonServer {
 			string env = args.Length == 2 && args[0] == "--env" ? args[1] : null;
 			using (var server = Start(env)) {
 				Console.WriteLine("BackgammonAce server stand-in: web " + server.Environment["http_host"] + ", game port " + server.Environment["tcpip_port"] + ", notice port " + server.Environment["tcpip_notice_port"]);
+				string line;
+				while ((line = Console.ReadLine()) != null) { server.notice.Telop(line); } // each line typed is a telop to every notice client
 				Thread.Sleep(Timeout.Infinite);
 			}
 			return 0;
