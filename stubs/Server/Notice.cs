@@ -16,7 +16,7 @@ namespace BackgammonServer {
 	}
 
 	public partial class Server {
-		Notice notice;
+		public Notice Notice;
 	}
 
 	public class Notice : IDisposable {

@@ -20,13 +20,13 @@ namespace BackgammonServer {
 		public static Server Start(string environmentFile = null) {
 			var server = new Server(environmentFile ?? DefaultEnvironmentFile());
 			server.web = new Web(server, new Uri((string)server.Environment["http_host"]).Port);
-			server.notice = new Notice(server.Store, (int)server.Environment["tcpip_notice_port"]);
+			server.Notice = new Notice(server.Store, (int)server.Environment["tcpip_notice_port"]);
 			return server;
 		}
 
 		public void Dispose() {
 			web.Dispose();
-			notice.Dispose();
+			Notice.Dispose();
 		}
 
 		// current_environment.txt of the game beside this folder: stubs/Server -> src/Assets/Resources.
@@ -43,7 +43,7 @@ namespace BackgammonServer {
 			using (var server = Start(env)) {
 				Console.WriteLine("BackgammonAce server stand-in: web " + server.Environment["http_host"] + ", game port " + server.Environment["tcpip_port"] + ", notice port " + server.Environment["tcpip_notice_port"]);
 				string line;
-				while ((line = Console.ReadLine()) != null) { server.notice.Telop(line); } // each line typed is a telop to every notice client
+				while ((line = Console.ReadLine()) != null) { server.Notice.Telop(line); } // each line typed is a telop to every notice client
 				Thread.Sleep(Timeout.Infinite);
 			}
 			return 0;
