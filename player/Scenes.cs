@@ -29,8 +29,10 @@ public static class Scenes {
 		Loop.Scenes[1] = OpeningScene.Build;
 		Loop.Scenes[0] = Loop.Scenes[2] = WebScene.Build;
 		Loop.Scenes[3] = GameScene.Build;
+		Loop.Scenes[7] = FriendScene.Build;
 		GameScene.RegisterPrefabs();
 		OpeningScene.RegisterPrefabs();
 		MyPageScene.Register();
+		FriendScene.RegisterPrefabs();
 	}
 }

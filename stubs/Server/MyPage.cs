@@ -144,12 +144,6 @@ namespace BackgammonServer {
 				return games.Skip(((page == -1 ? pages : page) - 1) * 10).Take(10).Select(GameCell);
 			};
 
-			routes["users/follow"] = r => {
-				var u = Store.ById(r["user_id"]);
-				if (u == null) { return new { result = false, errors = new[] { "No such user" } }; }
-				if (!r.User.follows.Contains(u.id)) { r.User.follows.Add(u.id); }
-				return new { result = true, errors = new string[0] };
-			};
 			routes["users_app_modes/setting.json"] = r => {
 				if (string.IsNullOrEmpty(r["greeting_message"])) { return new { result = false, errors = new[] { "Greeting message can't be blank" } }; }
 				r.User.greeting = r["greeting_message"];

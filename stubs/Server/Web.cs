@@ -33,6 +33,7 @@ namespace BackgammonServer {
 			AddTitleRoutes();
 			AddAccountRoutes();
 			AddMyPageRoutes();
+			AddFriendRoutes();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
 			Task.Run(Listen);
