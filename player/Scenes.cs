@@ -16,11 +16,15 @@ public static class Scenes {
 		managers.AddComponent<PollingInformation>();
 		GameScene.Set(managers.AddComponent<NoticeManager>(), "tcpip", managers.AddComponent<NoticeGameTCPIP>());
 		managers.AddComponent<Adverse>();
+		managers.AddComponent<FacebookPlugin>();
+		managers.AddComponent<TwitterPlugin>();
 		SceneManager.Instance.LoadNewScene(scene, info);
 	}
 
 	public static void Register() {
 		Loop.Scenes[3] = GameScene.Build;
 		GameScene.RegisterPrefabs();
+		Loop.Scenes[6] = OptionScene.Build;
+		Loop.Prefabs["ShopPopup"] = OptionScene.ShopPopup;
 	}
 }

@@ -30,6 +30,7 @@ namespace BackgammonServer {
 		public Web(Server server, int port) {
 			this.server = server;
 			// Each part of the server adds its routes here.
+			AddSettingsRoutes();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
 			Task.Run(Listen);

@@ -16,7 +16,7 @@ namespace Facebook {
 	}
 
 	public static class FB {
-		/// <summary>The Error every sign-in, Graph API, feed and app request answers with.</summary>
+		/// <summary>The Error every sign-in, Graph API and app request answers with.</summary>
 		public const string NotAvailable = "Facebook is not available here";
 		public static bool IsLoggedIn { get { return false; } }
 		public static string AccessToken { get { return ""; } }
@@ -27,11 +27,19 @@ namespace Facebook {
 		public static void Logout() { }
 		public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null) { Fail(callback); }
 		public static void Feed(string toId = "", string link = "", string linkName = "", string linkCaption = "", string linkDescription = "",
-				string picture = "", string mediaSource = "", string actionName = "", string actionLink = "", FacebookDelegate callback = null) { Fail(callback); }
+				string picture = "", string mediaSource = "", string actionName = "", string actionLink = "", FacebookDelegate callback = null) { Post(link, linkDescription, picture, callback); }
 		public static void AppRequest(string message, string[] to = null, List<object> filters = null, string[] excludeIds = null,
 				int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null) { Fail(callback); }
 
 		static void Fail(FacebookDelegate callback) { if (callback != null) callback(new FBResult("", NotAvailable)); }
+
+		/// <summary>Feed is the exception: the feed dialog posts, and the posts are kept here (link, description, picture).</summary>
+		public static readonly List<string[]> Posts = new List<string[]>();
+		static void Post(string link, string description, string picture, FacebookDelegate callback) {
+			Posts.Add(new[] { link, description, picture });
+			Debug.Log("FB.Feed: " + description + " " + link + " " + picture);
+			if (callback != null) callback(new FBResult("{\"id\":\"" + Posts.Count + "\"}"));
+		}
 	}
 }
 
