@@ -10,7 +10,7 @@ public static class OptionScene {
 		cam.AddComponent<UICamera>();
 		GameObject anchor = GameScene.Go("Anchor", GameScene.Panel("Panel", ui, 0));
 		anchor.AddComponent<UIAnchor>().uiCamera = cam.GetComponent<Camera>();
-		GameScene.Bgm(); // first: its Start reads the sound settings the panel shows
+		GameScene.Sound(); // first: its Start reads the sound settings the panel shows
 		SettingPanel(anchor);
 	}
 

@@ -62,7 +62,7 @@ namespace Tests {
 
 		[Fact]
 		public void APurchaseAnsweredUnpaidShowsTheFailureAlert() {
-			Open("1", "alice-pass");
+			Open("2", "bob-pass");
 			ShopPopup.ShowShopPopup(Object.FindObjectOfType<UIAnchor>(), null);
 			Assert.True(Loop.RunUntil(() => Object.FindObjectsOfType<ShopCell>().Length == 3, 5));
 			Assert.Contains("60,000 chips", Labels());
@@ -71,17 +71,17 @@ namespace Tests {
 			Click("BuyButton");
 			Shows("chip10000 was not paid for.");
 			Assert.Contains("Error", Labels());
-			Assert.Equal(50000, Server.Store.ById("1").money);
+			Assert.Equal(8000, Server.Store.ById("2").money);
 		}
 
 		[Fact]
 		public void TheSoundEffectSwitchIsKeptInPlayerPrefsAcrossARestart() {
-			Open("1", "alice-pass");
+			Open("2", "bob-pass");
 			Click("SESwitchOn");
 			Assert.False(GameSoundEffect.SoundOn);
 
 			Loop.Reset(); // a restart: PlayerPrefs are read again from their file
-			Open("1", "alice-pass");
+			Open("2", "bob-pass");
 			Assert.Null(GameObject.Find("SESwitchOn"));
 			Click("SESwitchOff");
 			Assert.True(GameSoundEffect.SoundOn);
@@ -90,7 +90,7 @@ namespace Tests {
 
 		[Fact]
 		public void ThePersonalUrlIsTweetedAndCopied() {
-			Open("1", "alice-pass");
+			Open("2", "bob-pass");
 			string url = GameObject.Find("PersonalWebUrlInput").GetComponent<UIInput>().text;
 			Assert.EndsWith("/games/users_game?name=Guest", url);
 

@@ -5,8 +5,7 @@ using System.Linq;
 
 namespace BackgammonServer {
 	public partial class User {
-		public string email;
-		public bool default_password = true; // still the password made at sign-up, which the user never saw
+		public string email; // with the password the user chose (until then the password is the one made at sign-up)
 	}
 
 	public class Product {
@@ -22,7 +21,7 @@ namespace BackgammonServer {
 			routes["users/config"] = request => {
 				var config = new Dictionary<string, object>();
 				if (request.User?.email != null) { config["email"] = request.User.email; }
-				if (request.User != null) { config["default_password"] = request.User.default_password; }
+				if (request.User != null) { config["default_password"] = request.User.email == null; }
 				return config;
 			};
 			routes["users/login_config"] = request => {
@@ -35,7 +34,6 @@ namespace BackgammonServer {
 				if (reason == null) {
 					request.User.email = email;
 					request.User.password = password;
-					request.User.default_password = false;
 				}
 				return new { result = reason == null, reason = reason ?? "" };
 			};

@@ -16,7 +16,7 @@ namespace Facebook {
 	}
 
 	public static class FB {
-		/// <summary>The Error every sign-in, Graph API and app request answers with.</summary>
+		/// <summary>The Error every sign-in, Graph API, feed and app request answers with.</summary>
 		public const string NotAvailable = "Facebook is not available here";
 		public static bool IsLoggedIn { get { return false; } }
 		public static string AccessToken { get { return ""; } }
