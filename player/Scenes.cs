@@ -34,5 +34,7 @@ public static class Scenes {
 		OpeningScene.RegisterPrefabs();
 		MyPageScene.Register();
 		FriendScene.RegisterPrefabs();
+		Loop.Scenes[6] = OptionScene.Build;
+		Loop.Prefabs["ShopPopup"] = OptionScene.ShopPopup;
 	}
 }

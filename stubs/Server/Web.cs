@@ -34,6 +34,7 @@ namespace BackgammonServer {
 			AddAccountRoutes();
 			AddMyPageRoutes();
 			AddFriendRoutes();
+			AddSettingsRoutes();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
 			Task.Run(Listen);
