@@ -15,6 +15,7 @@ public class TurnCountDown : MonoBehaviour {
 	}
 
 	public void CountDownStart(Action onTimeout) {
+		if (left <= 0) { left = timeLimit; } // the first turn starts with no reset
 		this.onTimeout = onTimeout;
 		counting = true;
 	}

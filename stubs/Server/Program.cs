@@ -10,6 +10,7 @@ namespace BackgammonServer {
 		public readonly Store Store;
 		public readonly JsonObject Environment;
 		Web web;
+		Game game;
 
 		Server(string environmentFile) {
 			Environment = JsonNode.Parse(File.ReadAllText(environmentFile)).AsObject();
@@ -20,11 +21,13 @@ namespace BackgammonServer {
 		public static Server Start(string environmentFile = null) {
 			var server = new Server(environmentFile ?? DefaultEnvironmentFile());
 			server.web = new Web(server, new Uri((string)server.Environment["http_host"]).Port);
+			server.game = new Game(server, (int)server.Environment["tcpip_port"]);
 			return server;
 		}
 
 		public void Dispose() {
 			web.Dispose();
+			game.Dispose();
 		}
 
 		// current_environment.txt of the game beside this folder: stubs/Server -> src/Assets/Resources.
