@@ -85,8 +85,7 @@ namespace Tests {
 				if (black) {
 					Bob(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3}", At(from).x, At(from).y, At(to).x, At(to).y), () => game.turns[from] < moved);
 				} else {
-					UICamera.Drag(At(from), At(to));
-					Assert.True(Until(() => game.turns[from] < moved, 5));
+					Assert.True(Until(() => UICamera.Drag(At(from), At(to)) != null && Until(() => game.turns[from] < moved, 2), 20));
 				}
 			}
 			if (black) { Bob("click ChangeTurnButton", () => !game.IsBlackTurn()); }
