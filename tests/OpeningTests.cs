@@ -98,7 +98,7 @@ namespace Tests {
 				Assert.True(Loop.RunUntil(() => Application.loadedLevel == 3, 5), string.Join(" ", mode.taps));
 				Assert.Equal(mode.type, SceneManager.Instance.nowSceneInfo["type"]);
 				Assert.True(Equals(mode.value, SceneManager.Instance.nowSceneInfo[mode.key]), string.Join(" ", mode.taps) + ": " + SceneManager.Instance.nowSceneInfo[mode.key]);
-				if (mode.type.Equals(network)) { Assert.True(Loop.RunUntil(() => Text("StatusLabel") == "Now Connecting...", 5)); }
+				if (mode.type.Equals(network)) { Assert.True(Loop.RunUntil(() => Text("StatusLabel") == "Now Matching...", 5)); }
 			}
 		}
 
