@@ -1,5 +1,5 @@
 // Stand-in for the maker's web server, the part the title (scene 1) reads: user_info (the polled home status),
-// achievements and their reading, the live games (and the replay list's cells), preloads, the news page and the today bonus slot.
+// achievements and their reading, the live games (and the replay list's cells), preloads, the help and news pages and the today bonus slot.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,6 +37,7 @@ namespace BackgammonServer {
 			};
 			routes["games/live_game"] = r => r.User == null ? null : Store.games.Where(g => g.running).Select(GameCell).ToList();
 			routes["preload_urls"] = r => new string[0]; // the store names no images to fetch ahead
+			routes["misc/help"] = r => "<html><body><h1>Help</h1><p>Bear all fifteen checkers off before your opponent does. Ranked games are played for chips and rating, practice games against the bot.</p><a href=\"unity:back\">Back</a></body></html>";
 			routes["news/index"] = r => {
 				if (r.User == null) { return null; }
 				r.User.newsRead = Store.news.Count;
