@@ -58,7 +58,7 @@ public static class OpeningScene {
 			"MochyBack", Sprite("MochyBack", panel, 0, -250, 440, 130, 19).gameObject, "MochyText", Label("MochyText", panel, 0, -190, "Featured game", 24).gameObject,
 			"TopLinkButton", topLink, "todayBonusSceneManager", Go("TodayBonus", panel, 600, 440).AddComponent<TodayBonusSceneManager>() });
 
-		// Popup contents, shown by ModalPopup: practice levels, the live list; debug, search and settings (their contents are other jobs').
+		// Popup contents, shown by ModalPopup: practice levels, the live list; debug, search and the settings panel.
 		GameObject practice = Go("PracticePopupContent", panel, 0, 0, false), debug = Go("DebugPopupContent", panel, 0, 0, false);
 		Button("EasyButton", practice, -300, 0, 260, 100, "Easy", ctl, "GoBotGameEasy", 101);
 		Button("NormalButton", practice, 0, 0, 260, 100, "Normal", ctl, "GoBotGameNormal", 101);
@@ -68,10 +68,12 @@ public static class OpeningScene {
 		GameObject input = Go("SearchNameInput", search, 0, 300);
 		Box(input, 400, 60);
 		input.AddComponent<UIInput>().label = Label("SearchNameLabel", input, 0, 0, "", 28, 101);
+		GameObject settings = Go("SettingScrollPanel", panel, 0, 0, false);
+		OptionScene.SettingPanel(settings);
 		o.AddRange(new object[] { "PracticePopupContent", practice, "DebugPopupContent", debug, "LivePoopupContent", live,
 			"LiveDraggablePanel", liveList, "LiveGrid", Grid("LiveGrid", liveList.gameObject), "LiveCellPrefab", Loop.AsAsset(LiveCell),
 			"SearchPoopupContent", search, "SearchDraggablePanel", searchList, "SearchGrid", Grid("SearchGrid", searchList.gameObject),
-			"SearchNameInput", input.GetComponent<UIInput>(), "SettingScrollPanel", Go("SettingScrollPanel", panel, 0, 0, false) });
+			"SearchNameInput", input.GetComponent<UIInput>(), "SettingScrollPanel", settings });
 
 		Sound();
 		BoardEffects();

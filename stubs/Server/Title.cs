@@ -62,7 +62,7 @@ namespace BackgammonServer {
 			int unread = user.achievements.Count(a => a.Value);
 			var running = Store.games.LastOrDefault(g => g.running);
 			var info = new Dictionary<string, object> {
-				["name"] = user.name, ["money"] = user.money, ["rating"] = user.rating, ["level"] = user.level,
+				["name"] = user.name, ["unique_name"] = user.name, ["money"] = user.money, ["rating"] = user.rating, ["level"] = user.level,
 				["visitors"] = Store.users.Count(u => now - u.seen < TimeSpan.FromMinutes(1)),
 				["message"] = Store.news.LastOrDefault() ?? string.Empty, ["news_count"] = Store.news.Count - user.newsRead,
 				["next_today_bonus"] = NextBonus(user),

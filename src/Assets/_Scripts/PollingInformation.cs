@@ -1,4 +1,4 @@
-// The home status the web server is polled for (user_info): the user's name, rating, level and money (into CurrentUser)
+// The home status the web server is polled for (user_info): the user's name and unique name, rating, level and money (into CurrentUser)
 // and avatar, the news line and count, the number of players online, the badge, the banner, the featured game to watch
 // and the time to the next today bonus. Once signed in it polls by itself; GetInformation asks at once.
 using System;
@@ -41,6 +41,7 @@ public class PollingInformation : SingletonMonoBehaviour<PollingInformation> {
 		currentJSON = json;
 		var user = CurrentUser.Instance;
 		user.Name = json["name"].str;
+		user.UniqueName = json["unique_name"].str;
 		user.Money = (int)json["money"].n;
 		user.Rating = (int)json["rating"].n;
 		user.Level = json["level"].n;
