@@ -3,6 +3,7 @@ using UnityEngine;
 
 public static class WebScene {
 	public static void Build() {
+		GameScene.Sound(); // the page's unity:sound plays through GameBGM
 		new GameObject("WebViewPlugin").AddComponent<BGWebViewPlugin>();
 	}
 }

@@ -93,5 +93,17 @@ namespace Tests {
 			Assert.Equal("Dora", user.name);
 			Assert.Equal("4242", user.sns["facebook"]);
 		}
+
+		[Fact]
+		public void AWebPageLogsOutToTheSignUpScene() {
+			Start();
+			Follow("simple_signin", "Erin", "erin-device");
+			LoggedIn();
+			SceneManager.Instance.LoadNewScene(2, "url", WebServerEnvironment.Page.Help());
+			Assert.True(Loop.RunUntil(() => Application.loadedLevel == 2 && WebView.text != null && WebView.text.Contains("unity:back"), 10));
+			WebView.Follow("unity:logout");
+			Assert.True(Loop.RunUntil(() => Application.loadedLevel == 0, 10));
+			Assert.False(LoginInfo.Instance.IsLogin());
+		}
 	}
 }

@@ -266,7 +266,7 @@ public abstract class ToUnityURLNavigator {
 		} else if (action == UNITY_ACTION_STORE) {
 			StorePluginSetup();
 			JSONObject product_info = new JSONObject (WWW.UnEscapeURL ((string)q ["product_info"]));
-			ArrayList product_ids = new ArrayList(product_info ["product_ids"].list);
+			ArrayList product_ids = new ArrayList(product_info ["product_ids"].list.ConvertAll(id => id.str));
 			string callback_url = product_info ["callback_url"] ? product_info ["callback_url"].str : string.Empty;
 			OpenStore(callback_url, product_ids);
 		} else if (action == UNITY_ACTION_PURCHASE) {
