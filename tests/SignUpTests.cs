@@ -17,6 +17,8 @@ namespace Tests {
 		}
 
 		void Start() {
+			// a fresh launch: the title's first information request is the launch's
+			typeof(OpeningController).GetField("isFristGetInformation", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
 			Scenes.Start(0, new Hashtable());
 			Assert.True(Loop.RunUntil(() => WebView != null && WebView.text != null, 10), "the sign-up page never came");
 		}
@@ -53,10 +55,11 @@ namespace Tests {
 		[Fact]
 		public void NewNameSignsUpAndTheTitleLoads() {
 			Start();
-			Follow("simple_signin", "Carol", "carol-device");
+			Follow("simple_signin", "Zoe", "zoe-device");
 			var user = LoggedIn();
-			Assert.Equal("Carol", user.name);
-			Assert.Equal("carol-device", user.uuid);
+			Assert.Equal("Zoe", user.name);
+			Assert.Equal("zoe-device", user.uuid);
+			Assert.True(Loop.RunUntil(() => Object.FindObjectsOfType<UILabel>().Any(l => l.text == "Welcome!"), 5), "no first-login message");
 		}
 
 		[Fact]

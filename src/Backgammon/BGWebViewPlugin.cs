@@ -19,6 +19,7 @@ public class BGWebViewPlugin : WebViewPlugin {
 
 		protected override void CompleteSignUp (bool create_user, string id, string password, string session_id, Hashtable query) {
 			LoginInfo.Instance.SaveLoginInfo (id, password, session_id);
+			CurrentUser.Instance.firstLogin = create_user; // the title then shows the first-login message
 			SceneManager.Instance.LoadNewSceneWithReplacing (SceneManager.Instance.OpeningSceneID ());
 		}
 
