@@ -102,6 +102,7 @@ public class UIInput : MonoBehaviour {
 }
 
 // A 0..1 value; a change is sent as functionName(value) to eventReceiver and to onValueChange, and scales the foreground.
+// A press or drag on its collider sets the value from where the touch is along the collider, left to right.
 public class UISlider : MonoBehaviour {
 	public delegate void OnValueChange(float val);
 	public static UISlider current;
@@ -117,6 +118,15 @@ public class UISlider : MonoBehaviour {
 		set { Set(value, false); }
 	}
 	void Start() { Set(rawValue, true); }
+	void OnPress(bool pressed) { if (enabled && pressed) UpdateDrag(); }
+	void OnDrag(Vector2 delta) { if (enabled) UpdateDrag(); }
+	void UpdateDrag() {
+		BoxCollider box = GetComponent<BoxCollider>();
+		if (box == null) return;
+		UICamera.currentTouch.clickNotification = UICamera.ClickNotification.None;
+		Vector3 cursor = transform.InverseTransformPoint(UICamera.currentTouch.pos);
+		Set((cursor.x - box.center.x) / box.size.x + 0.5f, false);
+	}
 	void Set(float input, bool force) {
 		float val = Mathf.Clamp01(input);
 		if (!force && rawValue == val) return;
