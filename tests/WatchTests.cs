@@ -119,6 +119,12 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void AnUnknownGameEndsAtTheDisconnectScreen() {
+			Watch("4", "dave-session", "no-such-game");
+			Assert.True(Until(() => GameObject.Find("DisconnectSprite") != null, 20));
+		}
+
+		[Fact]
 		public void AWatcherOfARunningGameSeesEachNewMoveAndTheEnd() {
 			var g = Match(out Player white, out Player black);
 			using (white)
