@@ -10,13 +10,11 @@ public static class FriendScene {
 
 	public static void Build() {
 		GameObject ui = UiRoot("UI Root");
-		GameObject cam = Go("Camera", ui);
-		cam.AddComponent<Camera>();
-		cam.AddComponent<UICamera>();
+		Camera cam = UiCamera(ui);
 		GameObject panel = Panel("Panel", ui, 0);
 		GameObject ctl = Go("FriendController", ui);
 		UIAnchor anchor = Go("Anchor", ui).AddComponent<UIAnchor>();
-		anchor.uiCamera = cam.GetComponent<Camera>();
+		anchor.uiCamera = cam;
 		Sound();
 
 		// Following / Followers: a SwitchButton whose sprite marks the list shown.

@@ -15,11 +15,9 @@ public static class MyPageScene {
 
 	static GameObject Root(out UIAnchor anchor) {
 		GameObject ui = UiRoot("UI Root");
-		GameObject cam = Go("Camera", ui);
-		cam.AddComponent<Camera>();
-		cam.AddComponent<UICamera>();
+		Camera cam = UiCamera(ui);
 		anchor = Go("Anchor", ui).AddComponent<UIAnchor>();
-		anchor.uiCamera = cam.GetComponent<Camera>();
+		anchor.uiCamera = cam;
 		Sound();
 		return Panel("Panel", ui, 0);
 	}

@@ -15,12 +15,10 @@ public static class OpeningScene {
 	public static void Build() {
 		GameObject ctl = Go("OpeningController", null); // its script is added last, after what it uses
 		GameObject ui = UiRoot("UI Root");
-		GameObject cam = Go("Camera", ui);
-		cam.AddComponent<Camera>();
-		cam.AddComponent<UICamera>();
+		Camera cam = UiCamera(ui);
 		GameObject panel = Panel("Panel", ui, 1);
 		GameObject anchor = Go("Anchor", panel);
-		anchor.AddComponent<UIAnchor>().uiCamera = cam.GetComponent<Camera>();
+		anchor.AddComponent<UIAnchor>().uiCamera = cam;
 		var o = new List<object> { "anchor", anchor.GetComponent<UIAnchor>() };
 
 		// The user's status and the news ticker.

@@ -5,11 +5,9 @@ using UnityEngine;
 public static class OptionScene {
 	public static void Build() {
 		GameObject ui = GameScene.UiRoot("UI Root");
-		GameObject cam = GameScene.Go("Camera", ui);
-		cam.AddComponent<Camera>();
-		cam.AddComponent<UICamera>();
+		Camera cam = GameScene.UiCamera(ui);
 		GameObject anchor = GameScene.Go("Anchor", GameScene.Panel("Panel", ui, 0));
-		anchor.AddComponent<UIAnchor>().uiCamera = cam.GetComponent<Camera>();
+		anchor.AddComponent<UIAnchor>().uiCamera = cam;
 		GameScene.Sound(); // first: its Start reads the sound settings the panel shows
 		SettingPanel(anchor);
 	}

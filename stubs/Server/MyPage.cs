@@ -157,8 +157,8 @@ namespace BackgammonServer {
 			routes["users/update_icon_frame"] = r => new { result = Choose(Store.icon_frames, r.User, r["icon_frame_id"], id => r.User.icon_frame = id) };
 			routes["users/available_icon"] = r => Png(64, 64, (x, y) => Color(r["icon_id"]));
 			routes["users/available_icon_frame"] = r => Png(64, 64, (x, y) => x < 4 || y < 4 || x > 59 || y > 59 ? Color(r["icon_frame_id"]) : 0xFFFFFF);
-			routes["users/icon"] = r => Png(64, 64, (x, y) => Color(Store.ById(r["user_id"]).icon));
-			routes["users/icon_info"] = r => new { special_background = Store.ById(r["user_id"]).icon_frame != "none" };
+			routes["users/icon"] = r => Store.ById(r["user_id"]) is User u ? Png(64, 64, (x, y) => Color(u.icon)) : null;
+			routes["users/icon_info"] = r => Store.ById(r["user_id"]) is User u ? new { special_background = u.icon_frame != "none" } : null;
 
 			routes["flag_info"] = r => {
 				var answer = new Dictionary<string, object> { ["all_countries"] = Store.countries };
