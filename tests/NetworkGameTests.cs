@@ -53,17 +53,6 @@ namespace Tests {
 			if (bobData != null) { Directory.Delete(bobData, true); }
 		}
 
-		// Frames in real time (the other player and the sockets run in real time) until cond holds.
-		static bool Until(Func<bool> cond, float seconds) {
-			var clock = Stopwatch.StartNew();
-			while (!cond()) {
-				if (clock.Elapsed.TotalSeconds > seconds) { return false; }
-				Loop.Step(1 / 30f);
-				Thread.Sleep(33);
-			}
-			return true;
-		}
-
 		static bool Shown(string name) { return GameObject.Find(name) != null; }
 
 		// Repeats a line to Bob until what it should do shows here.

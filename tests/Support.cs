@@ -31,5 +31,16 @@ namespace Tests {
 			base.Dispose();
 			Server.Dispose();
 		}
+
+		// Frames in real time (the server, the sockets and other players run in real time) until cond holds.
+		protected static bool Until(Func<bool> cond, float seconds) {
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!cond()) {
+				if (clock.Elapsed.TotalSeconds > seconds) { return false; }
+				Loop.Step(1 / 30f);
+				System.Threading.Thread.Sleep(33);
+			}
+			return true;
+		}
 	}
 }

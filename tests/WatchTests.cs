@@ -40,17 +40,6 @@ namespace Tests {
 			public void Dispose() { tcp.Close(); }
 		}
 
-		// Frames in real time (the server answers in real time) until cond holds.
-		static bool Until(Func<bool> cond, float seconds) {
-			var clock = Stopwatch.StartNew();
-			while (!cond()) {
-				if (clock.Elapsed.TotalSeconds > seconds) { return false; }
-				Loop.Step(1 / 30f);
-				Thread.Sleep(33);
-			}
-			return true;
-		}
-
 		static string Label(string name) {
 			var go = GameObject.Find(name);
 			return go == null ? null : go.GetComponent<UILabel>().text;
