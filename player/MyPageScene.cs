@@ -5,8 +5,6 @@ using UnityEngine;
 using static GameScene;
 
 public static class MyPageScene {
-	const float PX = 2f / 1152f;
-
 	public static void Register() {
 		Loop.Scenes[4] = Build;
 		Loop.Scenes[5] = BuildRanking;
