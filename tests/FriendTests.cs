@@ -29,7 +29,7 @@ namespace Tests {
 				Assert.True(SpinWait.SpinUntil(() => { lock (Server.Store) return Server.Store.ById("2").state == "opening"; }, 5000));
 			}
 			Scenes.Start(7, new Hashtable());
-			Loop.Run(0.5f);
+			Assert.True(Until(() => { lock (Server.Store) return Server.Store.ById("1").notice != null; }), "Alice never reached the notice server");
 		}
 
 		void BobSays(string line) { toBob.WriteLine("b" + line.Length + " " + line); }
