@@ -35,8 +35,7 @@ namespace BackgammonServer {
 				seat.bookmaker = id == null && g.running && user.money >= Bet;
 				g.watchers.Add(seat);
 				c.Send(Text(new JsonObject { ["cmd"] = "game_info", ["running"] = g.running }));
-				c.Send(Text(new JsonObject { ["cmd"] = "house_info", ["terasen"] = 0, ["bet"] = Bet, ["money"] = user.money, ["ace"] = user.ace,
-					["move_ace_cost"] = AceCost, ["action_ace_cost"] = AceCost, ["reaction_ace_cost"] = AceCost }));
+				c.Send(Text(HouseInfo(0, user.money, user)));
 				c.Send(Text(new JsonObject { ["cmd"] = "records", ["records"] = new JsonArray(g.records.Select(r => JsonNode.Parse(r)).ToArray()) }));
 				Count(g);
 				if (!seat.bookmaker) { return true; }
