@@ -33,7 +33,7 @@ namespace Tests {
 		}
 
 		void StartBob() {
-			bobData = Path.Combine(Path.GetTempPath(), "backgammonace-bob-" + Guid.NewGuid().ToString("N"));
+			bobData = bobData ?? Path.Combine(Path.GetTempPath(), "backgammonace-bob-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(bobData);
 			File.WriteAllText(Path.Combine(bobData, "PlayerPrefs.json"), "{\"login_info_id\":\"s:2\",\"login_info_session\":\"s:" + Server.Store.NewSession(Server.Store.ById("2")) + "\"}");
 			var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
@@ -114,6 +114,24 @@ namespace Tests {
 			Assert.Equal(new[] { before[0] - 100 + sign * 500, before[2] - 100 - sign * 500 }, new[] { alice.money, Server.Store.ById("2").money });
 			Assert.Equal(sign, Math.Sign(alice.rating - before[1]));
 			Assert.Equal(before[1] - alice.rating, Server.Store.ById("2").rating - before[3]);
+		}
+
+		[Fact]
+		public void APlayerStartedAgainIsTakenBackIntoHisGameAndPlaysOn() {
+			SignIn("1", Server.Store.NewSession(Server.Store.ById("1")));
+			StartAlice();
+			StartBob();
+			Assert.True(Until(() => game.Dice != null, 60));
+			if (!game.IsBlackTurn()) { PlayTurn(false); }
+			var record = Server.Store.games.Last();
+			bob.Kill(true);
+			bob.WaitForExit();
+			lock (bobSays) { bobSays.Clear(); }
+			StartBob();
+			Bob("screen", () => Regex.IsMatch(bobSays.ToString(), "BlackNameLabel .* \"Alice\""));
+			PlayTurn(true);
+			Assert.Same(record, Server.Store.games.Last());
+			Assert.True(record.running);
 		}
 
 		[Fact]
