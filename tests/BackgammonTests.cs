@@ -385,13 +385,6 @@ namespace Tests {
 			g.DoBestAction(5);
 			Assert.Equal(Backgammon.GameState.WhiteTakeOrPass, g.gameState);
 			Assert.Equal(5f, g.BlackTime);
-
-			var plain = new Backgammon();
-			plain.StartGames(2, 1);
-			plain.SetBestAction(1, "move", 0.5f);
-			plain.DoBestAction(0);
-			Assert.True(plain.CanChangeTurn());
-			Assert.NotEqual("move", plain.CurrentMoveString());
 		}
 	}
 }

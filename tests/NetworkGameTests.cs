@@ -116,10 +116,9 @@ namespace Tests {
 			Assert.Equal(before[1] - alice.rating, Server.Store.ById("2").rating - before[3]);
 		}
 
-		[Fact]
-		public void TheServerDropsALineSentAgainWithTheSameReconnectId() {
+		// Alice's and Bob's game clients, registered; each one's lines.
+		StringBuilder[] Connect(BGGameTCPIP[] clients) {
 			var lines = new[] { new StringBuilder(), new StringBuilder() };
-			var clients = new BGGameTCPIP[2];
 			for (int i = 0; i < 2; i++) {
 				var user = Server.Store.ById((i + 1).ToString());
 				clients[i] = new GameObject("tcpip" + i).AddComponent<BGGameTCPIP>();
@@ -127,6 +126,13 @@ namespace Tests {
 				clients[i].Initialize();
 			}
 			Assert.True(Until(() => lines.All(l => l.ToString().Contains("game_start")), 20));
+			return lines;
+		}
+
+		[Fact]
+		public void TheServerDropsALineSentAgainWithTheSameReconnectId() {
+			var clients = new BGGameTCPIP[2];
+			var lines = Connect(clients);
 			var start = new TCPIPRGameStart(new JSONObject(lines[0].ToString().Split('\n').First(l => l.Contains("game_start"))), "1");
 			int mover = start.MyDice > start.HisDice ? 0 : 1;
 
@@ -136,6 +142,20 @@ namespace Tests {
 			Assert.True(Until(() => lines[1 - mover].ToString().Contains("23/22"), 10));
 			Assert.Equal(new[] { "24/23", "23/22" }, Server.Store.games.Last().records.Where(r => r.Contains("tmpmove")).Select(r => new TCPIPRTmpMove(new JSONObject(r)).MoveStrings[0]));
 			Assert.Equal(2, lines[1 - mover].ToString().Split('\n').Count(l => l.Contains("tmpmove")));
+			foreach (var c in clients) { c.StopProcess(); }
+		}
+
+		[Fact]
+		public void TheBestActionOfAnOpeningIsItsBestPlayAndAWorsePlayIsGradedLower() {
+			var part = typeof(BackgammonServer.Server).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server);
+			part.GetType().GetField("random", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(part, new System.Random(30)); // the opening roll: 3-1, best 8/5 6/5
+			var clients = new BGGameTCPIP[2];
+			var lines = Connect(clients);
+			Assert.True(Until(() => lines[0].ToString().Contains("best_action"), 10));
+			var best = new TCPIPRBestAction(new JSONObject(lines[0].ToString().Split('\n').First(l => l.Contains("best_action"))));
+			Assert.Equal("8/5 6/5", best.BestAction);
+			Assert.Equal(new[] { Backgammon.BestActionResult.EXCELLENT, Backgammon.BestActionResult.GOOD, Backgammon.BestActionResult.BLUNDER },
+				new[] { "8/5 6/5", "24/21 24/23", "8/5 8/7" }.Select(m => best.BestMoves.Single(b => b.move == m).result));
 			foreach (var c in clients) { c.StopProcess(); }
 		}
 

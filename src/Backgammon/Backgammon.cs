@@ -859,12 +859,11 @@ public class Backgammon {
 
 	public void DoBestAction(float time) {
 		string a = CurrentBestAction;
-		if (a == null) return;
+		if (a == null || a == "move") return;
 		if (a == "roll") Roll(time);
 		else if (a == "double") Double(time);
 		else if (a == "take") TakeDouble(time);
 		else if (a == "pass") Lose(time, ResultReason.PASS);
-		else if (a == "move") RandomMove(); // a server with no analysis names no move: any legal one
 		else {
 			while (CanUndo()) Undo();
 			Move(a);

@@ -12,7 +12,7 @@ namespace BackgammonAI {
 		private readonly double sigma;
 		private readonly Random random = new Random();
 
-		private class Play {
+		public class Play {
 			public int[] Me, Op;
 			public string Text;
 			public int Dice, Largest;
@@ -63,7 +63,7 @@ namespace BackgammonAI {
 		}
 
 		// Probability that `me`, who has just moved, wins with `op` on roll.
-		private double Evaluate(int[] me, int[] op)
+		public double Evaluate(int[] me, int[] op)
 		{
 			var x = Encode(me, op);
 			int w = 0;
@@ -104,7 +104,7 @@ namespace BackgammonAI {
 		}
 
 		// Every legal full play of `me` (25 = bar, 0 = off), one per resulting position.
-		private static List<Play> Plays(int[] me, int[] op, int[] dice)
+		public static List<Play> Plays(int[] me, int[] op, int[] dice)
 		{
 			var found = new Dictionary<string, Play>();
 			if (dice[0] == dice[1]) {

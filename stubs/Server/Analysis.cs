@@ -1,0 +1,44 @@
+// Stand-in for the maker's game server, its analysis: the project's own bot (TDGammonBot at full strength, its network from
+// the game's StreamingAssets) names the best action of each decision, rates every legal play against the best one and gives
+// each player's chance to win.
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using BackgammonAI;
+
+namespace BackgammonServer {
+	public partial class GameRecord {
+		internal int[] dice; // the last roll
+	}
+
+	public partial class Game {
+		// A play losing less than 0.02 of the winning chance against the best play is excellent, less than 0.08 good, else a blunder.
+		const double Excellent = 0.02, Good = 0.08;
+		static readonly string assets = Path.Combine(Path.GetDirectoryName(Server.DefaultEnvironmentFile()), "..", "StreamingAssets");
+		static readonly TDGammonBot bot = new TDGammonBot(File.ReadAllBytes(Path.Combine(assets, "weight.bin")), File.ReadAllText(Path.Combine(assets, "size.txt")), 100);
+
+		// The best_action line `m` for `seat`'s decision ("roll" before the dice, "take" on a double, "move" after the dice) with
+		// the bot's best action, the plays' losses (best_moves) and each player's winning chance (probability).
+		static JsonObject Analyse(GameRecord g, int seat, JsonObject m) {
+			int[] me = g.seats[seat].board, op = g.seats[1 - seat].board;
+			double chance; // the deciding player's
+			if ((string)m["best_action"] == "roll") {
+				m["best_action"] = bot.RollOrDouble(me, op, g.cube < 64 && g.owner != 1 - seat ? 0 : 2, 1); // 2: the cube is not this side's to turn
+				chance = 1 - bot.Evaluate(op, me);
+			} else if ((string)m["best_action"] == "take") {
+				m["best_action"] = bot.TakeOrPass(me, op, 0);
+				chance = bot.Evaluate(me, op);
+			} else {
+				var plays = TDGammonBot.Plays(me, op, g.dice).ToDictionary(p => p.Text, p => bot.Evaluate(p.Me, p.Op));
+				chance = plays.Count == 0 ? bot.Evaluate(me, op) : plays.Values.Max(); // no legal play: the best action stays "move"
+				if (plays.Count > 0) {
+					m["best_action"] = plays.First(p => p.Value == chance).Key;
+					m["best_moves"] = new JsonArray(plays.OrderBy(p => chance - p.Value).Select(p => new JsonObject { ["m"] = p.Key, ["e"] = chance - p.Value,
+						["c"] = chance - p.Value < Excellent ? "e" : chance - p.Value < Good ? "g" : "b" }).ToArray());
+				}
+			}
+			m["probability"] = new JsonObject { [g.white] = seat == 0 ? chance : 1 - chance, [g.black] = seat == 0 ? 1 - chance : chance };
+			return m;
+		}
+	}
+}
