@@ -7,6 +7,10 @@ using System.Text.Json.Nodes;
 using BackgammonAI;
 
 namespace BackgammonServer {
+	public partial class GameRecord {
+		internal double best; // the mover's chance after the best play for the turn's dice
+	}
+
 	public partial class Game {
 		// A play losing less than 0.02 of the winning chance against the best play is excellent, less than 0.08 good, else a blunder.
 		const double Excellent = 0.02, Good = 0.08;
@@ -29,12 +33,21 @@ namespace BackgammonServer {
 				chance = plays.Count == 0 ? bot.Evaluate(me, op) : plays.Values.Max(); // no legal play: the best action stays "move"
 				if (plays.Count > 0) {
 					m["best_action"] = plays.First(p => p.Value == chance).Key;
+					g.best = chance;
 					m["best_moves"] = new JsonArray(plays.OrderBy(p => chance - p.Value).Select(p => new JsonObject { ["m"] = p.Key, ["e"] = chance - p.Value,
-						["c"] = chance - p.Value < Excellent ? "e" : chance - p.Value < Good ? "g" : "b" }).ToArray());
+						["c"] = Grade(chance - p.Value).Substring(0, 1) }).ToArray());
 				}
 			}
 			m["probability"] = new JsonObject { [g.white] = seat == 0 ? chance : 1 - chance, [g.black] = seat == 0 ? 1 - chance : chance };
 			return m;
 		}
+
+		// The played move's loss against the best play, once the mover's checkers stand where it left them.
+		static JsonObject ErrorRate(GameRecord g, Seat mover) {
+			double loss = g.best - bot.Evaluate(mover.board, Other(mover).board);
+			return new JsonObject { ["cmd"] = "move_error_rate", ["turn"] = mover.user.id, ["action_id"] = g.aid, ["error_rate"] = loss, ["format_error_rate"] = loss.ToString("0.000"), ["comment"] = Grade(loss) };
+		}
+
+		static string Grade(double loss) { return loss < Excellent ? "excellent" : loss < Good ? "good" : "blunder"; }
 	}
 }
