@@ -114,7 +114,7 @@ namespace UnityEngine {
 
 	public static class SystemInfo {
 		public static string deviceUniqueIdentifier {
-			get { byte[] h = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName)); return Convert.ToHexString(h).ToLowerInvariant(); }
+			get { byte[] h = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName + "/" + Application.persistentDataPath)); return Convert.ToHexString(h).ToLowerInvariant(); }
 		}
 		public static string deviceModel { get { return RuntimeInformation.OSArchitecture + " " + RuntimeInformation.OSDescription; } }
 	}
