@@ -17,7 +17,7 @@ public static class Program {
 			} else if (args[i] == "--info" && i + 1 < args.Length) {
 				var kv = args[++i].Split(new[] { '=' }, 2);
 				int n;
-				info[kv[0]] = int.TryParse(kv[1], out n) ? (object)n : kv[1];
+				info[kv[0]] = int.TryParse(kv[1], out n) && !kv[0].EndsWith("_id") ? (object)n : kv[1]; // ids stay strings, as the game reads them
 			} else {
 				Console.Error.WriteLine("usage: player [--scene N] [--info key=value ...]");
 				return 2;
@@ -36,7 +36,7 @@ public static class Program {
 		var clock = Stopwatch.StartNew();
 		const float frame = 1f / 30f;
 		long frames = 0;
-		while (!commands.Quit) {
+		while (!commands.Quit && !Loop.QuitRequested) { // the quit command, or the game's Application.Quit
 			Loop.Step(frame);
 			frames++;
 			string line;

@@ -9,7 +9,7 @@ public static class Scenes {
 		Register();
 		var managers = new GameObject("Managers");
 		Object.DontDestroyOnLoad(managers);
-		managers.AddComponent<SceneManager>();
+		managers.AddComponent<SceneManager>().RootSceneID = 1; // as the scenes set it: Back with no history reaches the title
 		// Singletons the game scene reaches from any scene (its per-scene ones, as GameBGM, are in its builder).
 		managers.AddComponent<LoginInfo>();
 		managers.AddComponent<CurrentUser>();

@@ -33,8 +33,10 @@ namespace Tests {
 			Assert.True(sceneManager.IsCurrentSceneFromLoadOldScene());
 			Assert.Same(sceneManager, SceneManager.Instance);
 
-			var e = Assert.Throws<Exception>(() => sceneManager.LoadOldScene());
-			Assert.Equal("no old scene", e.Message);
+			sceneManager.LoadOldScene(); // no history left: the root scene, the title, anew
+			Loop.Step(0.1f);
+			Assert.Equal(1, Application.loadedLevel);
+			Assert.False(sceneManager.IsCurrentSceneFromLoadOldScene());
 		}
 	}
 }
