@@ -69,6 +69,7 @@ public class Commands {
 			.Concat(UnityEngine.Object.FindObjectsOfType<DiceEffect>().Where(OnBoard).Select(d => Line("dice", d) + " " + d.Number))
 			.Concat(UnityEngine.Object.FindObjectsOfType<UITexture>().Where(Shown).Select(t => Line("texture", t)))
 			.Concat(UnityEngine.Object.FindObjectsOfType<Collider>().Where(Shown).Select(c => Line("collider", c)))
+			.Concat(UnityEngine.Object.FindObjectsOfType<GameBGM>().Where(b => b.IsPlaying()).Select(b => "music " + b.audio.clip.name))
 			.Concat(UnityEngine.Object.FindObjectsOfType<UniWebView>().Where(w => w.shown).Select(w => "webview " + w.url + "\n" + w.text));
 		return string.Concat(lines.OrderBy(l => l, StringComparer.Ordinal).Select(l => l + "\n"));
 	}

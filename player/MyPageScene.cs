@@ -82,6 +82,7 @@ public static class MyPageScene {
 		Button("BacHistoryButton", g, -100, -380, 200, 70, "BAC history", ctl, "BacHistory");
 		Button("OtherBacHistoryButton", g, 150, -380, 200, 70, "Their BAC", ctl, "OtherBacHistory");
 		Button("BacRankingButton", g, 400, -380, 200, 70, "BAC ranking", ctl, "BacRanking");
+		ShareButtons(g, 600, -300);
 		return p;
 	}
 

@@ -31,9 +31,9 @@ public static class OpeningScene {
 		// The buttons into every mode; the badge on My Page, the news count on News.
 		GameObject top = Go("TopButtons", panel), modes = Go("GameModeButtons", panel);
 		string[] names = { "NetworkGame", "Practice", "LocalGame", "Watch", "Live", "Search", "MyPage", "Friend", "Ranking", "Option", "Help", "News",
-			"Bac", "Setting", "Shop", "Sound" };
+			"Bac", "Setting", "Shop", "Sound", "Debug" };
 		string[] fns = { "GoNetworkGame", "PresentChooseBotLevelModalPopup", "GoLocalGame", "GoWatch", "GoLive", "GoSearch", "GoMyPage", "GoFriend",
-			"GoRanking", "GoOption", "GoHelp", "GoNews", "GoBac", "GoSetting", "GoSlot", "ToggleSoundOnOff" };
+			"GoRanking", "GoOption", "GoHelp", "GoNews", "GoBac", "GoSetting", "GoSlot", "ToggleSoundOnOff", "ShowDebugPopup" };
 		var buttons = new GameObject[names.Length];
 		for (int i = 0; i < names.Length; i++) {
 			buttons[i] = Button(names[i] + "Button", top, -750 + 300 * (i % 6), 250 - 150 * (i / 6), 260, 100, names[i], ctl, fns[i]).gameObject;
@@ -61,6 +61,8 @@ public static class OpeningScene {
 		Button("EasyButton", practice, -300, 0, 260, 100, "Easy", ctl, "GoBotGameEasy", 101);
 		Button("NormalButton", practice, 0, 0, 260, 100, "Normal", ctl, "GoBotGameNormal", 101);
 		Button("HardButton", practice, 300, 0, 260, 100, "Hard", ctl, "GoBotGameHard", 101);
+		Button("GoDebugButton", debug, -150, 0, 260, 100, "Debug page", ctl, "GoDebug", 101);
+		Button("DeleteUserDataButton", debug, 150, 0, 260, 100, "Delete data", ctl, "DeleteUserData", 101);
 		GameObject live = Go("LivePopupContent", panel, 0, 0, false), search = Go("SearchPopupContent", panel, 0, 0, false);
 		UIDraggablePanel liveList = Scroll("LiveDraggablePanel", live), searchList = Scroll("SearchDraggablePanel", search);
 		GameObject input = Go("SearchNameInput", search, 0, 300);
@@ -73,6 +75,7 @@ public static class OpeningScene {
 			"SearchPoopupContent", search, "SearchDraggablePanel", searchList, "SearchGrid", Grid("SearchGrid", searchList.gameObject),
 			"SearchNameInput", input.GetComponent<UIInput>(), "SettingScrollPanel", settings });
 
+		ShareButtons(panel, 540, -420);
 		Sound();
 		BoardEffects();
 		Set(Go("BGEffect", null).AddComponent<BGEffect>(), "effectPrefabs", new List<BGEffectBase> {

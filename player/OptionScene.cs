@@ -10,6 +10,7 @@ public static class OptionScene {
 		anchor.AddComponent<UIAnchor>().uiCamera = cam;
 		GameScene.Sound(); // first: its Start reads the sound settings the panel shows
 		SettingPanel(anchor);
+		GameScene.Button("BackButton", anchor, -780, 520, 160, 70, "Back", SceneManager.Instance.gameObject, "LoadOldScene");
 	}
 
 	// SettingPanel and what it binds and its buttons reach (the title's settings popup holds the same).

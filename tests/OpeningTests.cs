@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using BackgammonServer;
 using UnityEngine;
@@ -16,6 +17,7 @@ namespace Tests {
 
 		public override void Dispose() {
 			Application.platform = RuntimePlatform.LinuxPlayer;
+			System.Environment.SetEnvironmentVariable("BACKGAMMONACE_FACEBOOK_USER", null);
 			base.Dispose();
 		}
 
@@ -100,6 +102,33 @@ namespace Tests {
 				Assert.True(Equals(mode.value, SceneManager.Instance.nowSceneInfo[mode.key]), string.Join(" ", mode.taps) + ": " + SceneManager.Instance.nowSceneInfo[mode.key]);
 				if (mode.type.Equals(network)) { Assert.True(Loop.RunUntil(() => Text("StatusLabel") == "Now Matching...", 5)); }
 			}
+		}
+
+		[Fact]
+		public void TheShareButtonsPostAndTheDebugPopupOpensTheDebugPage() {
+			System.Environment.SetEnvironmentVariable("BACKGAMMONACE_FACEBOOK_USER", "4242:Dora");
+			Title();
+			Click("TwitterButton");
+			var tweet = (AndroidJavaObject)AndroidJavaObject.StartedActivities.Last().fields["android.intent.extra.INTENT"];
+			Assert.StartsWith("BackgammonAce is a exciting online backgammon game!", (string)tweet.fields["android.intent.extra.TEXT"]);
+			Click("FacebookButton");
+			Assert.Equal("http://goo.gl/lCpi3g", Facebook.FB.Posts.Last()[0]);
+
+			Click("DebugButton");
+			Click("GoDebugButton");
+			Assert.True(Loop.RunUntil(() => Application.loadedLevel == 2, 5));
+			Assert.Contains("/debug/index?", (string)SceneManager.Instance.nowSceneInfo["url"]);
+		}
+
+		[Fact]
+		public void MusicSwitchedOnAfterAStartWithMusicOffPlaysTheTitleTrack() {
+			GameBGM.SetPlayerPrefs(false);
+			Title();
+			Loop.Run(0.2f); // the title starts its music after a delay
+			Assert.DoesNotContain("music ", Commands.Screen());
+			Click("SettingButton");
+			Click("MusicSwitchOff");
+			Assert.Contains("music title\n", Commands.Screen());
 		}
 
 		[Fact]

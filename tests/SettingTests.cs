@@ -89,6 +89,13 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void BackFromTheOptionSceneStartedDirectlyReachesTheTitle() {
+			Open("2", "bob-pass");
+			Click("BackButton");
+			Assert.True(Loop.RunUntil(() => Application.loadedLevel == 1, 5));
+		}
+
+		[Fact]
 		public void ThePersonalUrlIsTweetedAndCopied() {
 			Open("2", "bob-pass");
 			string url = GameObject.Find("PersonalWebUrlInput").GetComponent<UIInput>().text;

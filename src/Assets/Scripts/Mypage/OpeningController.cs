@@ -156,7 +156,7 @@ public class OpeningController : MonoBehaviour
 			if (on) {
 				BackgammonBGM.PlayTitle (GameBGM.Instance);
 			} else {
-				GameBGM.Instance.StopMusic ();
+				BackgammonBGM.PlayTitle (GameBGM.Instance); // music off: plays nothing, but keeps the title's track for MusicToggle
 			}
 		}, 0.02f);
 
