@@ -102,6 +102,18 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void BacHistoryAndRankingPagesComeFromTheStoredTournament() {
+			Open();
+			Click("BacHistoryButton");
+			Assert.True(Loop.RunUntil(() => Page().Contains("Alice&#39;s BAC history</h1><p>2026/12/06 BAC December Cup: place 1, 300 points"), 10));
+			Object.FindObjectOfType<UniWebView>().Follow("unity:back");
+			Click("BacRankingButton");
+			Assert.True(Loop.RunUntil(() => Page().Contains("<p>1. Alice: 300 points</p><p>2. Dave: 200 points</p><p>3. Bob: 100 points</p>"), 10));
+		}
+
+		static string Page() { return Object.FindObjectOfType<UniWebView>()?.text ?? ""; }
+
+		[Fact]
 		public void AnotherUsersPageCanBeFollowedButNotEdited() {
 			Open(new Hashtable { { "user_id", "2" } });
 			Shows("Bob");

@@ -35,6 +35,7 @@ namespace BackgammonServer {
 			AddMyPageRoutes();
 			AddFriendRoutes();
 			AddSettingsRoutes();
+			AddBacRoutes();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
 			Task.Run(Listen);
