@@ -135,6 +135,19 @@ namespace Tests {
 			Assert.Equal("Maintenance+at+3%3a00", BobGets("telop")[2]);
 		}
 
+		[Fact]
+		public void NoticesAlertsAndErrorsTypedOnTheServerShow() {
+			Start(false);
+			Server.Notice.Announce("show_notice id=n1|message=Maintenance at 3:00|action=no_action");
+			Assert.True(Shows("Maintenance at 3:00"));
+			Server.Notice.Announce("hide_notice id=n1");
+			Assert.True(Until(() => !Labels().Contains("Maintenance at 3:00")));
+			Server.Notice.Announce("alert title=Maintenance|message=Back at 4:00");
+			Assert.True(Shows("Back at 4:00") && Labels().Contains("Maintenance"));
+			Server.Notice.Announce("error reason=The server is busy");
+			Assert.True(Shows("The server is busy"));
+		}
+
 		// The clients stop first, so that their threads end when the server closes their sockets.
 		public override void Dispose() {
 			foreach (GameTCPIP tcpip in Object.FindObjectsOfType<GameTCPIP>()) tcpip.StopProcess();

@@ -1,7 +1,7 @@
 // Stand-in for the maker's notice server (specs/servers.md §3): "<cmd_id> <command> <args>" text lines on the LineServer
 // transport. It keeps who is online and in which state, relays friend challenges and their answers, starts a friend match by
-// sending game_start with a new matching id to both players, answers user searches with users_info, and sends telops
-// (Telop: the server program sends each line typed on its standard input).
+// sending game_start with a new matching id to both players, answers user searches with users_info, and sends what is typed on
+// the server program's standard input (Announce): notices, alerts and errors, else telops.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -117,6 +117,24 @@ namespace BackgammonServer {
 			lock (store) {
 				telop = text;
 				foreach (var c in connections) { c.Send("telop telop " + HttpUtility.UrlEncode(text)); }
+			}
+		}
+
+		// A line typed on the server: "show_notice", "hide_notice", "error" or "alert", then key=value pairs split by "|", is that
+		// command to everyone connected (show_notice and hide_notice name their notice with id=); any other line is a telop.
+		public void Announce(string line) {
+			string command = line.Split(' ')[0];
+			var pairs = line.Substring(command.Length).Split('|').Where(p => p.Contains('=')).Select(p => p.Split('=', 2)).ToDictionary(p => p[0].Trim(), p => p[1].Trim());
+			string id = HttpUtility.UrlEncode(pairs.GetValueOrDefault("id"));
+			string args = command == "hide_notice" ? id
+				: command == "show_notice" ? id + string.Concat(pairs.Where(p => p.Key != "id").Select(p => " " + HttpUtility.UrlEncode(p.Key) + " " + HttpUtility.UrlEncode(p.Value)))
+				: command == "error" || command == "alert" ? HttpUtility.UrlEncode(JsonSerializer.Serialize(pairs)) : null;
+			if (args == null) {
+				Telop(line);
+				return;
+			}
+			lock (store) {
+				foreach (var c in connections) { c.Send(command + " " + command + " " + args); }
 			}
 		}
 

@@ -46,7 +46,7 @@ namespace BackgammonServer {
 			using (var server = Start(env)) {
 				Console.WriteLine("BackgammonAce server stand-in: web " + server.Environment["http_host"] + ", game port " + server.Environment["tcpip_port"] + ", notice port " + server.Environment["tcpip_notice_port"]);
 				string line;
-				while ((line = Console.ReadLine()) != null) { server.Notice.Telop(line); } // each line typed is a telop to every notice client
+				while ((line = Console.ReadLine()) != null) { server.Notice.Announce(line); } // each line typed goes to every notice client (Notice.Announce)
 				Thread.Sleep(Timeout.Infinite);
 			}
 			return 0;

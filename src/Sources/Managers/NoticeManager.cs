@@ -315,6 +315,7 @@ public class NoticeManager : SingletonMonoBehaviour<NoticeManager>, GameTCPIPDel
         }
     }
     public void RecvError(string cmd_id, string reason) {
+        alert.Show(string.Empty, reason, new String[] { "OK" }, null);
     }
     public void RecvAlert(string cmd_id, JSONObject json) {
         GeneralAlert.Show(json);
