@@ -114,6 +114,23 @@ namespace Tests {
 		static string Page() { return Object.FindObjectOfType<UniWebView>()?.text ?? ""; }
 
 		[Fact]
+		public void AFacebookShareUploadsTheScreenshotAsItsPicture() {
+			Environment.SetEnvironmentVariable("BACKGAMMONACE_FACEBOOK_USER", "4242:Dora");
+			try {
+				Open();
+				Shows("Attacker"); // the summary came: the share's message is set
+				int posts = Facebook.FB.Posts.Count;
+				new GameObject().AddComponent<FacebookButton>().Click();
+				Assert.True(Loop.RunUntil(() => Facebook.FB.Posts.Count > posts, 10));
+				var picture = new WWW(Facebook.FB.Posts.Last()[2]);
+				Assert.True(Loop.RunUntil(() => picture.isDone, 10));
+				Assert.Equal(Screen.width, picture.texture.width);
+			} finally {
+				Environment.SetEnvironmentVariable("BACKGAMMONACE_FACEBOOK_USER", null);
+			}
+		}
+
+		[Fact]
 		public void AnotherUsersPageCanBeFollowedButNotEdited() {
 			Open(new Hashtable { { "user_id", "2" } });
 			Shows("Bob");

@@ -1,6 +1,6 @@
 // The web server's part for my page and the ranking (servers.md §4.3, §4.4): a user's summary, record, dice and doubling
 // statistics, cut-in collection and replay list, all computed from the finished games in the store; avatar, icon frame,
-// country and greeting settings; following; bonus codes; the ranking. Images are PNGs drawn here.
+// country and greeting settings; following; bonus codes; the ranking; the screenshots shared. Images are PNGs drawn here.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +27,7 @@ namespace BackgammonServer {
 		public List<Country> countries = new List<Country>();
 		public List<Icon> icons = new List<Icon>(), icon_frames = new List<Icon>();
 		public List<BonusCode> bonus_codes = new List<BonusCode>();
+		public List<byte[]> screenshots = new List<byte[]>(); // uploaded to be shared
 	}
 
 	public partial class Web {
@@ -182,6 +183,13 @@ namespace BackgammonServer {
 				r.User.money += code.chips;
 				return new { result = true, info = new { message = code.chips.ToString("N0") + " chips added" }, errors = new string[0] };
 			};
+
+			// A screenshot to share (FacebookButton's picture): kept, and served at the URL answered.
+			routes["screenshots/upload"] = r => {
+				Store.screenshots.Add(r.Data);
+				return new { url = (string)server.Environment["http_host"] + "/screenshots/show?id=" + (Store.screenshots.Count - 1) };
+			};
+			routes["screenshots/show"] = r => Store.screenshots[int.Parse(r["id"])];
 
 			// The players of a time mode by rating (highest first) or average error rate (lowest first).
 			routes["ranking/ranking"] = r => {

@@ -17,6 +17,7 @@ namespace BackgammonServer {
 		public string Path;
 		public NameValueCollection Query;
 		public JsonNode Body;
+		public byte[] Data; // the body as sent
 		public User User; // by the session_id parameter, when it names one
 		public string this[string key] { get { return Query[key]; } }
 	}
@@ -54,10 +55,13 @@ namespace BackgammonServer {
 		void Answer(HttpListenerContext context) {
 			var response = context.Response;
 			try {
-				string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+				var data = new MemoryStream();
+				context.Request.InputStream.CopyTo(data);
+				string body = Encoding.UTF8.GetString(data.ToArray());
 				var request = new Request {
 					Path = context.Request.Url.AbsolutePath.Trim('/'),
 					Query = HttpUtility.ParseQueryString(context.Request.Url.Query),
+					Data = data.ToArray(),
 					Body = body.Length > 0 && body.TrimStart().StartsWith("{") ? new JsonObject(JsonSerializer.Deserialize<Dictionary<string, JsonNode>>(body)) : null, // a repeated key counts once, last (the game sends app_name twice)
 				};
 				object answer;

@@ -1,8 +1,10 @@
 // Stand-in for Unity's engine: Resources.Load (registered prefabs, else files under src/Assets/**/Resources) and the asset types
-// it returns: TextAsset, Texture/Texture2D (size read from the PNG/JPEG/GIF header), AudioClip (WAV length read).
+// it returns: TextAsset, Texture/Texture2D (size read from the PNG/JPEG/GIF header; encoded as a blank PNG), AudioClip (WAV length read).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine {
@@ -87,6 +89,26 @@ namespace UnityEngine {
 			return true;
 		}
 		internal byte[] EncodedBytes { get { return encoded; } }
+		/// <summary>Nothing is rendered here: the screen reads as blank, so the texture stays as it is.</summary>
+		public void ReadPixels(Rect source, int destX, int destY) { }
+		/// <summary>Pixels are not kept: a blank (black, 8-bit grey) PNG of the texture's size.</summary>
+		public byte[] EncodeToPNG() {
+			var z = new MemoryStream();
+			using (var zlib = new ZLibStream(z, CompressionLevel.Fastest)) zlib.Write(new byte[(width + 1) * height]); // each row: filter 0, then its pixels
+			var png = new MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+			foreach (var (type, data) in new[] { ("IHDR", ToBE(width).Concat(ToBE(height)).Concat(new byte[] { 8, 0, 0, 0, 0 }).ToArray()), ("IDAT", z.ToArray()), ("IEND", new byte[0]) }) {
+				byte[] body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+				uint crc = 0xFFFFFFFF;
+				foreach (byte b in body) {
+					crc ^= b;
+					for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320u & (uint)-(int)(crc & 1));
+				}
+				png.Write(ToBE(data.Length)); png.Write(body); png.Write(ToBE((int)~crc));
+			}
+			return png.ToArray();
+		}
+		static byte[] ToBE(int n) { return new[] { (byte)(n >> 24), (byte)(n >> 16), (byte)(n >> 8), (byte)n }; }
 		internal static bool ImageSize(byte[] b, out int w, out int h) {
 			w = h = 0;
 			if (b == null || b.Length < 24) return false;

@@ -1,4 +1,4 @@
-// HTTP GET helper around WWW: optional file cache keyed by URL, server-relative paths, a loading indicator.
+// HTTP GET (and POST) helper around WWW: optional file cache keyed by URL, server-relative paths, a loading indicator.
 using System;
 using System.Collections;
 using System.IO;
@@ -10,6 +10,7 @@ public class HTTPWWW {
 	bool useCache = false;
 	bool relative = false;
 	GameObject indicator;
+	byte[] postData; // PostURL's body
 
 	public HTTPWWW Cache(bool cache) { useCache = cache; return this; }
 	public HTTPWWW Relative(bool relative) { this.relative = relative; return this; }
@@ -37,6 +38,11 @@ public class HTTPWWW {
 		GetURL(url, www => { if (string.IsNullOrEmpty(www.error) && callback != null) { callback(www.audioClip); } });
 	}
 
+	public void PostURL(string url, byte[] data, Action<WWW> callback) {
+		postData = data;
+		GetURL(url, callback);
+	}
+
 	public void GetURLOnlyCache(string url) {
 		useCache = true;
 		GetURL(url, null);
@@ -53,7 +59,7 @@ public class HTTPWWW {
 		string cached = CachePath(url);
 		bool fromCache = useCache && File.Exists(cached);
 		if (indicator) { indicator.SetActive(true); }
-		var www = new WWW(fromCache ? cached : url);
+		var www = new WWW(fromCache ? cached : url, postData);
 		yield return www;
 		if (indicator) { indicator.SetActive(false); }
 		if (useCache && !fromCache && string.IsNullOrEmpty(www.error)) {
