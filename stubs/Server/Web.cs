@@ -55,13 +55,14 @@ namespace BackgammonServer {
 		void Answer(HttpListenerContext context) {
 			var response = context.Response;
 			try {
-				var data = new MemoryStream();
-				context.Request.InputStream.CopyTo(data);
-				string body = Encoding.UTF8.GetString(data.ToArray());
+				var stream = new MemoryStream();
+				context.Request.InputStream.CopyTo(stream);
+				byte[] data = stream.ToArray();
+				string body = Encoding.UTF8.GetString(data);
 				var request = new Request {
 					Path = context.Request.Url.AbsolutePath.Trim('/'),
 					Query = HttpUtility.ParseQueryString(context.Request.Url.Query),
-					Data = data.ToArray(),
+					Data = data,
 					Body = body.Length > 0 && body.TrimStart().StartsWith("{") ? new JsonObject(JsonSerializer.Deserialize<Dictionary<string, JsonNode>>(body)) : null, // a repeated key counts once, last (the game sends app_name twice)
 				};
 				object answer;
