@@ -126,7 +126,8 @@ namespace Tests {
 			Title();
 			Loop.Run(0.2f); // the title starts its music after a delay
 			Assert.DoesNotContain("music ", Commands.Screen());
-			Click("SettingButton");
+			Click("OptionButton");
+			Assert.True(Loop.RunUntil(() => Application.loadedLevel == 6, 5));
 			Click("MusicSwitchOff");
 			Assert.Contains("music title\n", Commands.Screen());
 		}

@@ -156,7 +156,7 @@ public class OpeningController : MonoBehaviour
 			if (on) {
 				BackgammonBGM.PlayTitle (GameBGM.Instance);
 			} else {
-				BackgammonBGM.PlayTitle (GameBGM.Instance); // music off: plays nothing, but keeps the title's track for MusicToggle
+				GameBGM.Instance.StopMusic ();
 			}
 		}, 0.02f);
 
