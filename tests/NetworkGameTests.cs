@@ -122,8 +122,11 @@ namespace Tests {
 			StartAlice();
 			StartBob();
 			Assert.True(Until(() => game.Dice != null, 60));
-			if (!game.IsBlackTurn()) { PlayTurn(false); }
 			var record = Server.Store.games.Last();
+			if (!game.IsBlackTurn()) {
+				PlayTurn(false);
+				Assert.True(Until(() => { lock (Server.Store) { return record.records.Any(r => r.Contains("change_turn")); } }, 10)); // Alice's turn is over at the server, so Bob comes back to move
+			}
 			bob.Kill(true);
 			bob.WaitForExit();
 			lock (bobSays) { bobSays.Clear(); }
