@@ -51,6 +51,7 @@ namespace Tests {
 			Shows("Success");
 			Click("AlertButton1");
 			Assert.Equal("bob@example.com", Server.Store.ById("2").email);
+			Assert.Equal("secret", Server.Store.ById("2").password); // posted: the stand-in reads no password from the URL
 			Assert.Equal("secret", LoginInfo.Instance.password);
 
 			Click("LogoutButton");

@@ -17,7 +17,7 @@ namespace BackgammonServer {
 			routes["users/simple_create.json"] = request => SignUp(request.Body, null);
 			routes["users/simple_create_with_sns.json"] = request => SignUp(request.Body, request.Body["sns"][0]);
 			routes["users/try_login_with_email_and_password.json"] = request => {
-				var user = Store.users.FirstOrDefault(u => u.email != null && u.email == request["email"] && u.password == request["password"]);
+				var user = Store.users.FirstOrDefault(u => u.email != null && u.email == request["email"] && u.password == request.Form["password"]);
 				if (user == null) { return new { result = false, reason = "wrong e-mail or password" }; }
 				return new { result = true, id = user.id, password = user.password, session_id = Store.NewSession(user) };
 			};
@@ -33,7 +33,7 @@ namespace BackgammonServer {
 				+ "<p>Choose a name (in place of NAME): <a href=\"unity:simple_signin?callback_url=" + Uri.EscapeDataString(host + "/users/simple_create.json") + "&name=NAME" + device + "\">start</a></p>\n"
 				+ "<p><a href=\"unity:facebook_signin?callback_url=" + Uri.EscapeDataString(host + "/users/simple_create_with_sns.json") + device + "\">Sign up with Facebook</a></p>\n"
 				+ "<p><a href=\"unity:twitter_signin?callback_url=" + Uri.EscapeDataString(host + "/users/simple_create_with_sns.json") + device + "\">Sign up with Twitter</a></p>\n"
-				+ "<p>Signed up with an e-mail address: " + host + "/users/try_login_with_email_and_password.json?email=EMAIL&password=PASSWORD answers the account, then "
+				+ "<p>Signed up with an e-mail address: a POST of password=PASSWORD to " + host + "/users/try_login_with_email_and_password.json?email=EMAIL answers the account, then "
 				+ "<a href=\"unity:signup_success?id=ID&password=PASSWORD&create_user=false&session_id=SESSION_ID\">sign in</a></p>\n</body></html>\n";
 		}
 

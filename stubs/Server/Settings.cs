@@ -21,7 +21,7 @@ namespace BackgammonServer {
 				return config;
 			};
 			routes["users/login_config"] = request => {
-				string email = request["email"] ?? "", password = request["password"] ?? "";
+				string email = request["email"] ?? "", password = request.Form["password"] ?? "";
 				string reason = request.User == null ? "Please sign in again."
 					: !email.Contains("@") ? "Enter a valid e-mail address."
 					: password.Length == 0 ? "Enter a password."

@@ -16,6 +16,7 @@ namespace BackgammonServer {
 	public class Request {
 		public string Path;
 		public NameValueCollection Query;
+		public NameValueCollection Form; // a form body's fields (a password is posted, never in the URL)
 		public JsonNode Body;
 		public byte[] Data; // the body as sent
 		public User User; // by the session_id parameter, when it names one
@@ -63,6 +64,7 @@ namespace BackgammonServer {
 					Path = context.Request.Url.AbsolutePath.Trim('/'),
 					Query = HttpUtility.ParseQueryString(context.Request.Url.Query),
 					Data = data,
+					Form = HttpUtility.ParseQueryString(body.TrimStart().StartsWith("{") ? "" : body),
 					Body = body.Length > 0 && body.TrimStart().StartsWith("{") ? new JsonObject(JsonSerializer.Deserialize<Dictionary<string, JsonNode>>(body)) : null, // a repeated key counts once, last (the game sends app_name twice)
 				};
 				object answer;

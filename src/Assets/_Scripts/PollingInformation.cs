@@ -27,7 +27,9 @@ public class PollingInformation : SingletonMonoBehaviour<PollingInformation> {
 	}
 
 	public void GetInformation(Action<bool> callback) {
-		new HTTPWWW().GetURL(WebServerEnvironment.API.UserInfo(onLaunch), delegate(WWW www) {
+		WWWForm form = new WWWForm();
+		form.AddField("password", LoginInfo.Instance.password);
+		new HTTPWWW().PostURL(WebServerEnvironment.API.UserInfo(onLaunch), form.data, delegate(WWW www) {
 			bool ok = string.IsNullOrEmpty(www.error);
 			if (ok) {
 				onLaunch = false;

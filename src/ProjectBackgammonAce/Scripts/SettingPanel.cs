@@ -146,7 +146,9 @@ public class SettingPanel : MonoBehaviour
 			return;
 		}
 
-		new HTTPWWW().SimpleGetURL(WebServerEnvironment.API.LoginConfig(email, password), (www) => {
+		WWWForm form = new WWWForm();
+		form.AddField("password", password);
+		new HTTPWWW().PostURL(WebServerEnvironment.API.LoginConfig(email), form.data, (www) => {
 			JSONObject json = new JSONObject(www.text);
 			if(json["result"].b){
 				LoginInfo.Instance.SavePassword(password);

@@ -1,4 +1,5 @@
-// Stand-in for Unity's engine: WWW (HTTP over System.Net.Http on a background task, or a local/file:// read).
+// Stand-in for Unity's engine: WWW (HTTP over System.Net.Http on a background task, or a local/file:// read) and WWWForm
+// (its fields as an application/x-www-form-urlencoded body, WWW's default for a POST).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,5 +76,11 @@ namespace UnityEngine {
 		public static string EscapeURL(string s, Encoding e) { return s == null ? null : HttpUtility.UrlEncode(s, e); }
 		public static string UnEscapeURL(string s) { return UnEscapeURL(s, Encoding.UTF8); }
 		public static string UnEscapeURL(string s, Encoding e) { return s == null ? null : HttpUtility.UrlDecode(s, e); }
+	}
+
+	public class WWWForm {
+		readonly List<string> fields = new List<string>();
+		public void AddField(string fieldName, string value) { fields.Add(WWW.EscapeURL(fieldName) + "=" + WWW.EscapeURL(value)); }
+		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields)); } }
 	}
 }

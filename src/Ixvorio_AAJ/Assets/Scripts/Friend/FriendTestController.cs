@@ -7,7 +7,9 @@ public class FriendTestController : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-        new HTTPWWW().SimpleGetURL(WebServerEnvironment.API.Login("a@a.a", "aaa"), www => {
+        WWWForm form = new WWWForm();
+        form.AddField("password", "aaa");
+        new HTTPWWW().PostURL(WebServerEnvironment.API.Login("a@a.a"), form.data, www => {
 
             var json = new JSONObject(www.text);
             if (json["result"].b)

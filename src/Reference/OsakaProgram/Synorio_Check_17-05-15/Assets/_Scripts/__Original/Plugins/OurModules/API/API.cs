@@ -169,8 +169,7 @@ namespace WebServerEnvironment{
 		public static string UserInfo(bool onLaunch)
 		{
 			string id = LoginInfo.Instance.id;
-			string password = LoginInfo.Instance.password;
-			string url = Host.MakeSecurePath("user_info?id={0}&password={1}&app_name={2}&bundle_version={3}&platform={4}&session_id={5}&unity=true&locale={6}&on_launch={7}&can_banner=true", new string[]{id, password, App.Name(), App.BundleVersion(), App.Platform(), LoginInfo.Instance.session, SingletonMonoBehaviour<SystemDataPlugin>.Instance.CountryCode(), onLaunch ? "true" : "false"});
+			string url = Host.MakeSecurePath("user_info?id={0}&app_name={1}&bundle_version={2}&platform={3}&session_id={4}&unity=true&locale={5}&on_launch={6}&can_banner=true", new string[]{id, App.Name(), App.BundleVersion(), App.Platform(), LoginInfo.Instance.session, SingletonMonoBehaviour<SystemDataPlugin>.Instance.CountryCode(), onLaunch ? "true" : "false"});
 			return url;
 		}
 		public static string SettingIconFrame(string icon_frame_id)
@@ -227,12 +226,12 @@ namespace WebServerEnvironment{
 		{
 			return Host.MakeSecurePath("users/config?session_id={0}", new string[]{LoginInfo.Instance.session});
 		}
-		public static string LoginConfig(string email, string password)
+		public static string LoginConfig(string email)
 		{
-			return Host.MakeSecurePath("users/login_config?session_id={0}&email={1}&password={2}", new string[]{LoginInfo.Instance.session, email, password});
+			return Host.MakeSecurePath("users/login_config?session_id={0}&email={1}", new string[]{LoginInfo.Instance.session, email});
 		}
-		public static string Login(string email, string password) {
-			return Host.MakeSecurePath("users/try_login_with_email_and_password.json?email={0}&password={1}", new string[]{email, password});
+		public static string Login(string email) {
+			return Host.MakeSecurePath("users/try_login_with_email_and_password.json?email={0}", new string[]{email});
 		}
 		public static string CanLogout() {
 			return Host.MakeSecurePath("users/can_logout?session_id={0}", new string[]{LoginInfo.Instance.session});
