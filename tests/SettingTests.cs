@@ -59,6 +59,7 @@ namespace Tests {
 			Assert.True(Loop.RunUntil(() => Application.loadedLevel == 0, 5));
 			Assert.False(LoginInfo.Instance.IsLogin());
 			Assert.Equal("", LoginInfo.Instance.password);
+			Assert.Null(Server.Store.ById("2").session); // the logout ended the server's session
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 // The web server's settings and shop part: the account's e-mail and password (users/config, users/login_config), whether it
-// may log out (users/can_logout: only with an e-mail and password to sign in with again) and the products on sale by type.
+// may log out (users/can_logout: only with an e-mail and password to sign in with again), the logout (users/logout ends the
+// session) and the products on sale by type.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -36,6 +37,11 @@ namespace BackgammonServer {
 			routes["users/can_logout"] = request => {
 				bool can = request.User?.email != null;
 				return new { result = can, reason = can ? "" : "Register an e-mail address and a password first: you will need them to sign in again." };
+			};
+			routes["users/logout"] = request => {
+				if (request.User == null) { return new { result = false, reason = "Please sign in again." }; }
+				request.User.session = null; // the session ends
+				return new { result = true, reason = "" };
 			};
 			// The app asks for the iOS list on any platform other than Android and iPhone.
 			routes["api/available_android_product_infos"] = routes["api/available_ios_product_infos"] =

@@ -114,7 +114,7 @@ public class SettingPanel : MonoBehaviour
 				new HTTPWWW().SimpleGetURL(WebServerEnvironment.API.CanLogout(), (www) => {
 					JSONObject json = new JSONObject(www.text);
 					if(json["result"].b){
-						new HTTPWWW().SimpleGetURL(WebServerEnvironment.API.CanLogout(), (_www) => {
+						new HTTPWWW().SimpleGetURL(WebServerEnvironment.API.Logout(), (_www) => {
 							JSONObject _json = new JSONObject(_www.text);
 							if(_json["result"].b){
 								LoginInfo.Instance.DeleteLoginInfo();
