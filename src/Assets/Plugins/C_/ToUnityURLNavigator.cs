@@ -213,6 +213,7 @@ public abstract class ToUnityURLNavigator {
 			successCallback(userData);
 		}, (str) =>{
 			GetSNSUserInfo_error_alert(str);
+			SetIndicatorVisibility (false);
 		});
 	}
 
@@ -237,7 +238,9 @@ public abstract class ToUnityURLNavigator {
 			if (!success) {
 				message = responseJson ["errors"].list [0].str;
 			}
-		} 
+		} else {
+			message = www.error;
+		}
 		
 		SetIndicatorVisibility (false);
 		CompleteSNSUserInfo (sns, success, message);
@@ -356,7 +359,7 @@ public abstract class ToUnityURLNavigator {
 			var params_pairs = query.Split ('&'); 
 			for(int i = 0; i < params_pairs.Length; ++i){
 				var pair = params_pairs [i].Split ('=');
-				hash [pair [0]] = WWW.UnEscapeURL (pair [1]);
+				hash [pair [0]] = pair.Length > 1 ? WWW.UnEscapeURL (pair [1]) : string.Empty;
 			}
 		}
 		return hash;

@@ -90,7 +90,7 @@ public class FacebookPlugin : SNSPluginMonoBehaviour<FacebookPlugin>, SNSPlugin
 								if (success) {
 									successCallback(string.Empty);
 								}else {
-									failureCallback(result.Error);
+									failureCallback("Facebook login failed");
 								}
 							});
 						}

@@ -95,11 +95,13 @@ public class GPGSPlugin : SingletonMonoBehaviour<GPGSPlugin> {
 		if (success) {
 			id = _id;
 			sns_name = _sns_name;
-			json = "{\"id\":\"" + id + "\",\"name\":\"" + sns_name + "\"}";
+			json = "{\"id\":\"" + id + "\",\"name\":\"" + sns_name.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"}";
 		}else {
 			json = "{\"error\":\"true\"}";
 		}
-		userInfoCallbacks.Pop()(json);
+		while (userInfoCallbacks.Count > 0) {
+			userInfoCallbacks.Pop()(json);
+		}
 	}
 
 	// UI methods

@@ -9,7 +9,7 @@ namespace WebServerEnvironment {
 			if(path1[0] != '/') {
 				path1 = "/" + path1;
 			}
-			return new System.Uri(new System.Uri(path0), path1).ToString();
+			return new System.Uri(new System.Uri(path0), path1).AbsoluteUri;
 		}
 
 		static string MakePath(string host, string path, Dictionary<string, string> queries) {
