@@ -51,6 +51,7 @@ namespace Tests {
 			Shows("Success");
 			Click("AlertButton1");
 			Assert.Equal("bob@example.com", Server.Store.ById("2").email);
+			Assert.Equal("secret", Server.Store.ById("2").password); // posted: the stand-in reads no password from the URL
 			Assert.Equal("secret", LoginInfo.Instance.password);
 
 			Click("LogoutButton");
@@ -58,6 +59,7 @@ namespace Tests {
 			Assert.True(Loop.RunUntil(() => Application.loadedLevel == 0, 5));
 			Assert.False(LoginInfo.Instance.IsLogin());
 			Assert.Equal("", LoginInfo.Instance.password);
+			Assert.Null(Server.Store.ById("2").session); // the logout ended the server's session
 		}
 
 		[Fact]
