@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class Alert {
-	private AlertMonoBehavior alert;
+	protected AlertMonoBehavior alert;
 	private GameObject go;
 
 	public AlertMonoBehavior alertMonoBehavior() {

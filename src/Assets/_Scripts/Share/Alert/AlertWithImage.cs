@@ -1,11 +1,10 @@
 using UnityEngine;
 
 public class AlertWithImage : Alert {
-	private AlertWithImageMonoBehavior alert;
 	private GameObject go;
 
 	public void SetTexture(Texture texture) {
-		alert.SetTexture(texture);
+		((AlertWithImageMonoBehavior)alert).SetTexture(texture);
 	}
 
 	public override void Show(string title, string message, string[] buttonTitles, System.Action<int> callback) {

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 public class NoticeAlert : Alert {
-	private AlertMonoBehavior alert;
 	private GameObject go;
 	
 	private string id;
@@ -26,6 +25,7 @@ public class NoticeAlert : Alert {
 		alert = null;
 		if (go != null) {
 			go.SetActive (false);
+			Object.Destroy (go);
 		}
 		
 		id = null;
