@@ -4,7 +4,7 @@ using UnityEngine;
 public class DefaultSkin : Skin {
 	public static string SkinName = "Default";
 
-	public DefaultSkin() : base (SkinName, "0", "no_url") {}
+	public DefaultSkin() : base ("no_url", "0", SkinName) {}
 	
 	override public void GetAtlas(System.Action<UIAtlas> getAtlas) {
 		var loadedGo = Resources.Load("game_arabian") as GameObject;

@@ -7,7 +7,7 @@ public class RandomSkin : Skin {
 	private List<Skin> skins;
 	public static string SkinName = "Random";
 	
-	public RandomSkin(List<Skin> skins) : base (SkinName, "-1", "no_url") {
+	public RandomSkin(List<Skin> skins) : base ("no_url", "-1", SkinName) {
 		this.skins = skins;
 	}
 	
