@@ -75,6 +75,15 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void AShopWhoseProductRequestFailsSaysSo() {
+			Open("2", "bob-pass");
+			Server.Dispose(); // the web server is gone
+			ShopPopup.ShowShopPopup(Object.FindObjectOfType<UIAnchor>(), null);
+			Shows("Network error");
+			Assert.Empty(Object.FindObjectsOfType<ShopCell>());
+		}
+
+		[Fact]
 		public void TheSoundEffectSwitchIsKeptInPlayerPrefsAcrossARestart() {
 			Open("2", "bob-pass");
 			Click("SESwitchOn");

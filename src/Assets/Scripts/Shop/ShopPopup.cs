@@ -19,6 +19,10 @@ public class ShopPopup : MonoBehaviour {
 		new HTTPWWW().SetIndicator(ModalPopup.Current().LoadingObjects)
 			.SimpleGetURL(WebServerEnvironment.API.ProductInfos("chip"), delegate(WWW www) {
 				productInfos = new JSONObject(www.text);
+				if (!string.IsNullOrEmpty(www.error) || productInfos.type != JSONObject.Type.ARRAY) {
+					new Alert().Show("Error", string.IsNullOrEmpty(www.error) ? "Server error" : "Network error : " + www.error, new string[]{ "OK" }, null);
+					return;
+				}
 				ArrayList product_ids = new ArrayList();
 				foreach (JSONObject info in productInfos.list) {
 					product_ids.Add(info["product_id"].str);
