@@ -89,9 +89,13 @@ namespace UnityEngine {
 			return true;
 		}
 		internal byte[] EncodedBytes { get { return encoded; } }
+		Color[] pixels;
+		/// <summary>The pixel is kept; Apply has nothing to upload it to, as nothing is rendered here.</summary>
+		public void SetPixel(int x, int y, Color color) { (pixels = pixels ?? new Color[width * height])[y * width + x] = color; }
+		public void Apply() { }
 		/// <summary>Nothing is rendered here: the screen reads as blank, so the texture stays as it is.</summary>
 		public void ReadPixels(Rect source, int destX, int destY) { }
-		/// <summary>Pixels are not kept: a blank (black, 8-bit grey) PNG of the texture's size.</summary>
+		/// <summary>Pixels are not encoded: a blank (black, 8-bit grey) PNG of the texture's size.</summary>
 		public byte[] EncodeToPNG() {
 			var z = new MemoryStream();
 			using (var zlib = new ZLibStream(z, CompressionLevel.Fastest)) zlib.Write(new byte[(width + 1) * height]); // each row: filter 0, then its pixels

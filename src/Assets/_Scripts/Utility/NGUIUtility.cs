@@ -30,8 +30,15 @@ public static class NGUIUtility {
 		return NGUITools.AddChild(gridObject, cellPrefab);
 	}
 
-	// A placeholder shown while an image loads.
+	static Texture2D invisibleTexture;
+
+	// A placeholder shown while an image loads: one transparent pixel, made once.
 	public static Texture InvisibleTexture() {
-		return new Texture2D(1, 1);
+		if (invisibleTexture == null) {
+			invisibleTexture = new Texture2D(1, 1);
+			invisibleTexture.SetPixel(0, 0, Color.clear);
+			invisibleTexture.Apply();
+		}
+		return invisibleTexture;
 	}
 }
