@@ -37,7 +37,7 @@ public class CurrentUser : SingletonMonoBehaviour<CurrentUser> {
 	}
 	
 	public static string FormatRanking(int level) {
-		if (level == 11 || level == 12 || level == 13) {
+		if (level % 100 == 11 || level % 100 == 12 || level % 100 == 13) {
 			return string.Empty + level + "th";
 		}
 		switch (level % 10) {

@@ -56,13 +56,13 @@ public class GameMoneyManager {
 		string suffix = string.Empty;
 		double convertedCount;
 		
-		if (count > Math.Pow(10, 9)) {
+		if (count >= Math.Pow(10, 9)) {
 			convertedCount = 1.0 * count / Math.Pow(10, 9);
 			suffix = "B";
-		} else if (count > Math.Pow(10, 6)) {
+		} else if (count >= Math.Pow(10, 6)) {
 			convertedCount = 1.0 * count / Math.Pow(10, 6);
 			suffix = "M";
-		} else if (count > Math.Pow(10, 3)) {
+		} else if (count >= Math.Pow(10, 3)) {
 			convertedCount = 1.0 * count / Math.Pow(10, 3);
 			suffix = "k";
 		} else {

@@ -15,8 +15,8 @@ public class TodayBonusManager {
 			return true;
 		}
 		var prev = PlayerPrefsUtility.StringToDateTime(PlayerPrefs.GetString(key));
-		var next = DateTime.UtcNow.Add(span);
-		return (next.CompareTo(prev) <= 0);
+		var next = prev.Add(span);
+		return (next.CompareTo(DateTime.UtcNow) <= 0);
 	}
 	
 	public bool IsAlreadyRecommendTodayGame() {
