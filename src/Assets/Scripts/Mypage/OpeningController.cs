@@ -198,7 +198,7 @@ public class OpeningController : MonoBehaviour
 	
 	void Update(){
         if (Application.platform == RuntimePlatform.Android) {
-            if (Input.GetKey(KeyCode.Escape)) {
+            if (Input.GetKeyDown(KeyCode.Escape)) {
                 if (showQuitAlert)
                     return;
                 showQuitAlert = true;

@@ -82,7 +82,7 @@ public class MyPageController : MonoBehaviour {
 				}
 				break;
 			case 2:
-				if (user_id != null) {
+				if (tabSprites == otherTabSprites) {
 					OtherReplay ();
 				} else {
 					Achievement ();
@@ -177,7 +177,7 @@ public class MyPageController : MonoBehaviour {
 	}
 
 	void Update() {
-		if(Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape)) {
+		if(Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape)) {
 			SceneManager.Instance.LoadOldScene ();
 		}
 	}
