@@ -64,6 +64,34 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void RecordShownAgainShowsTheNewCollection() {
+			Open();
+			Click("RecordTab");
+			Shows("1/2");
+			lock (Server.Store) { Server.Store.effects.Add(new Effect { title = "Double fives", main_image_url = "effects/double5_main.png" }); }
+			Click("MyInfoTab");
+			Click("RecordTab");
+			Shows("1/3");
+			Assert.NotNull(GameObject.Find("CollectionButton2"));
+		}
+
+		[Fact]
+		public void HeldBackKeyGoesBackOneScene() {
+			Open(new Hashtable { { "user_id", "2" } });
+			SceneManager.Instance.LoadNewScene(4); // Bob's page, then her own
+			Loop.Run(0.5f);
+			Application.platform = RuntimePlatform.Android;
+			try {
+				Input.SetKey(KeyCode.Escape, true);
+				Loop.Run(0.3f);
+				Assert.Equal(4, SceneManager.Instance.nowSceneID);
+				Assert.Equal("2", SceneManager.Instance.nowSceneInfo["user_id"]);
+			} finally {
+				Application.platform = RuntimePlatform.LinuxPlayer;
+			}
+		}
+
+		[Fact]
 		public void GreetingReachesTheStoreAndThePageButNotWhenEmpty() {
 			Open();
 			Click("ProfileEditButton");

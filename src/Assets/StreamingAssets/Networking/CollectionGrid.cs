@@ -37,7 +37,9 @@ public class CollectionGrid : MonoBehaviour {
 	public void ButtonEnable( int index ) {
 		for ( int i = Buttons.Length - 1; i >= 0 ; i-- ) {
 			if ( i >= index - page * 14 ) {
-				Destroy( Buttons [ i ] );
+				Buttons [ i ].SetActive( false );
+			} else {
+				Buttons [ i ].SetActive( true );
 			}
 		}
 	}

@@ -83,7 +83,9 @@ public class RecordPanel : MyPagePanel {
     CollectionPanel.gameObject.SetActive(true);
     new HTTPWWW().SetIndicator(LoadingObjectsUp)
       .SimpleGetURL(WebServerEnvironment.API.UserAppSummary(user_id), (WWW www) => {
-        UpdateUIs(new JSONObject(www.text));
+        if (string.IsNullOrEmpty(www.error) && this.isShow) {
+          UpdateUIs(new JSONObject(www.text));
+        }
       });
     new HTTPWWW().SetIndicator(LoadingObjectsDown)
       .SimpleGetURL(WebServerEnvironment.API.UserEffectList(user_id), (WWW www) => {
@@ -117,6 +119,7 @@ public class RecordPanel : MyPagePanel {
     if (GridObjects.Count > page) {
       var gridObject = GridObjects[page];
       gridObject.SetActive(true);
+      gridObject.GetComponentInChildren<CollectionGrid>().ButtonEnable(count);
       return gridObject;
     } else {
       var gridObject = (GameObject)GameObject.Instantiate(
@@ -237,13 +240,14 @@ public class RecordPanel : MyPagePanel {
           if (modal) {
             modal.contents.SetActive(true);
           }
+          if (!modal) return;
           var diceGraph = modal.contents.GetComponentInChildren<DiceGraph>();
           diceGraph.UpdateUIs(new JSONObject(www.text));
           new HTTPWWW()
             .GetURL(
               WebServerEnvironment.BGAPI.DiceLogInfo(user_id),
               (WWW www0) => {
-                if (string.IsNullOrEmpty(www0.error)) {
+                if (string.IsNullOrEmpty(www0.error) && modal) {
                   var json = new JSONObject(www0.text);
                   diceGraph.SetDescription(json["description"].str);
                 }
@@ -262,6 +266,7 @@ public class RecordPanel : MyPagePanel {
         if (modal) {
           modal.contents.SetActive(true);
         }
+        if (!modal) return;
         var doubleGraph = modal.contents.GetComponentInChildren<DoubleGraph>();
         var width = doubleGraph.GetTextureWidth();
         var height = doubleGraph.GetTextureHeight();
@@ -270,7 +275,7 @@ public class RecordPanel : MyPagePanel {
         new HTTPWWW()
           .SetIndicator(modal.LoadingObjects)
           .SimpleGetURL(WebServerEnvironment.BGAPI.DoubleLog(width, height, user_id), (WWW www) => {
-            if (!string.IsNullOrEmpty(www.error)) {
+            if (!string.IsNullOrEmpty(www.error) || !modal) {
               return;
             }
             doubleGraph.SetTexture(www.texture);
