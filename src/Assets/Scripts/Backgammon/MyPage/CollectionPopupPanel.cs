@@ -39,6 +39,7 @@ public class CollectionPopupPanel : MonoBehaviour {
     new HTTPWWW()
       .Cache(true)
       .GetImage(WebServerEnvironment.Host.MakePath(json["icon_url"].str), (Texture2D texture2d) => {
+        if (this.index != index) return;
         IconTexture.mainTexture = texture2d;
       });
 
@@ -51,6 +52,7 @@ public class CollectionPopupPanel : MonoBehaviour {
       new HTTPWWW()
         .Cache(true)
         .GetImage(WebServerEnvironment.Host.MakePath(json["main_image_url"].str), (Texture2D texture2d) => {
+          if (this.index != index) return;
           MainTexture.mainTexture = texture2d;
         });
     } else {
@@ -61,6 +63,7 @@ public class CollectionPopupPanel : MonoBehaviour {
     new HTTPWWW()
       .Cache(true)
       .GetImage(WebServerEnvironment.Host.MakePath(json["title_image_url"].str), (Texture2D texture2d) => {
+        if (this.index != index) return;
         TitleTexture.mainTexture = texture2d;
         TitleTexture.MakePixelPerfect();
       });

@@ -57,6 +57,8 @@ public class MyInfoPanel : MyPagePanel {
 		GreetingMessage.text = String.Empty;
 		TitleLabel10min.text = String.Empty;
 		TitleLabel3min.text = String.Empty;
+		TitleIconTexture10min.mainTexture = NGUIUtility.InvisibleTexture();
+		TitleIconTexture3min.mainTexture = NGUIUtility.InvisibleTexture();
 		BacRankLabel.text = String.Empty;
 		ErrorRate10minLabel.text = String.Empty;
 		ErrorRate3minLabel.text = String.Empty;
