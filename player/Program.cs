@@ -12,9 +12,9 @@ public static class Program {
 		int scene = 0;
 		var info = new Hashtable();
 		for (int i = 0; i < args.Length; i++) {
-			if (args[i] == "--scene" && i + 1 < args.Length) {
-				scene = int.Parse(args[++i]);
-			} else if (args[i] == "--info" && i + 1 < args.Length) {
+			if (args[i] == "--scene" && i + 1 < args.Length && int.TryParse(args[i + 1], out scene)) {
+				i++;
+			} else if (args[i] == "--info" && i + 1 < args.Length && args[i + 1].Contains("=")) {
 				var kv = args[++i].Split(new[] { '=' }, 2);
 				int n;
 				info[kv[0]] = int.TryParse(kv[1], out n) && !kv[0].EndsWith("_id") ? (object)n : kv[1]; // ids stay strings, as the game reads them
