@@ -336,7 +336,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 		if(piece.MyStringTag == "Board"){ // boardコリジョンにあった。self handlingなので、ターンと/opp色。
 			
 			bool picked = true;
-			if(backgammon.turns[fromPoint] > 0 && Pieces(fromPoint).Count - 1 > 0){
+			if(backgammon.turns[fromPoint] > 0 && Pieces(fromPoint).Count > 0){
 				Piece pieceTopOnFromPoint = (Piece)Pieces(fromPoint)[Pieces(fromPoint).Count-1];
 				if(!pieceTopOnFromPoint.Enabled()){
 	 				picked = false;
@@ -779,7 +779,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 
 							Piece hittedPiece = (Piece)Pieces(25 - from, !isBlackTurn)[0];
 							hittedPiece.isDelayAdjust = true;
-							MovePiece(25 - from, 25, !backgammon.IsBlackTurn());
+							MovePiece(25 - from, 25, !isBlackTurn);
 							
 							actions.Add(()=>{
 								ShowPieceMoveHitEffects(25 - from, 25, !isBlackTurn);
@@ -1698,7 +1698,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 	
 	protected virtual void UpdateUndoButtonStatus(){
 		
-		if(!this.enabled) return;
+		if(!this.enabled || UndoButton == null) return;
 		if(backgammon.gameState == Backgammon.GameState.WhiteMoving || backgammon.gameState == Backgammon.GameState.BlackMoving || backgammon.gameState == Backgammon.GameState.FirstTurn){
 			if(!isShowDecideDouble){
 				UndoButton.gameObject.SetActive(true);
@@ -2864,7 +2864,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 		dice0.Dismiss();
 		dice1.Dismiss();
 		
-		UnityEngine.Object.Destroy(UndoButton);
+		if(UndoButton != null) UnityEngine.Object.Destroy(UndoButton.gameObject);
 		UndoButton = null;
 
 		RollButton.gameObject.SetActive(false);

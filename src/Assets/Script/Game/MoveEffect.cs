@@ -44,7 +44,6 @@ public class MoveEffect : BoardEffectBase
 		//一定時間後に削除
 		if(autoDestroy && moveTime <= 0.0f)
 		{
-			time += Time.deltaTime;
 
 			if(time > this.effectTime){
 				end = true;

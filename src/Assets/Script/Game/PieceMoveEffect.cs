@@ -43,7 +43,6 @@ public class PieceMoveEffect : BoardEffectBase
 
 		if(autoDestroy && moveTime <= 0.0f)
 		{
-			time += Time.deltaTime;
 			
 			if(time > this.effectTime){
 				end = true;

@@ -48,7 +48,6 @@ public class RectEffect : BoardEffectBase
 		// 一定時間後に削除
 		if(autoDestroy && moveTime <= 0.0f)
 		{
-			time += Time.deltaTime;
 			
 			if(time > this.effectTime){
 				end = true;

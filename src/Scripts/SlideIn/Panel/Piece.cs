@@ -104,7 +104,7 @@ public class Piece : MonoBehaviour {
 	public void ExpandCollider(float rate) {
 		var s = startColliderSize;
 		for (int i=0; i<3; i++) {
-			s[i] = startColliderSize[i] * 2f;
+			s[i] = startColliderSize[i] * rate;
 		}
 
 		BoxCollider bc = collider as BoxCollider;
@@ -195,9 +195,9 @@ public class Piece : MonoBehaviour {
 		willDestroy = destroy;
 		Hashtable arghash = new Hashtable();
 		arghash.Add("position", to);
-		if (afterAction != null || destroy) AfterMoveAction = afterAction;
+		AfterMoveAction = afterAction;
 		arghash.Add("oncomplete", "MoveCompleteHandler");
-		if (beforeAction != null) BeforeMoveAction = beforeAction;
+		BeforeMoveAction = beforeAction;
 		arghash.Add("onstart", "MoveStartHandler");
 		
 		arghash.Add("delay", delay);

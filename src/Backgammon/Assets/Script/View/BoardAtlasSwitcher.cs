@@ -59,7 +59,7 @@ public class BoardAtlasSwitcher : MonoBehaviour
 	{
 	}
 
-	void Destroy()
+	void OnDestroy()
 	{
 		Resources.UnloadUnusedAssets();	
 	}
