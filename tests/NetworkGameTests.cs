@@ -25,8 +25,8 @@ namespace Tests {
 			PlayerPrefs.SetString("login_info_session", session);
 		}
 
-		void StartAlice() {
-			Scenes.Start(3, new Hashtable { { "type", 1 }, { "game_mode", "bg_t600:0" } });
+		void StartAlice(string mode = "bg_t600:0") {
+			Scenes.Start(3, new Hashtable { { "type", 1 }, { "game_mode", mode } });
 			Loop.Step(0.1f);
 			controller = Object.FindObjectOfType<TCPGameSceneController>();
 			game = (Backgammon)typeof(GameSceneController).GetField("backgammon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
@@ -200,6 +200,27 @@ namespace Tests {
 			public void DidFailFirstConnect() { }
 			public void WillReconnect() { }
 			public void DidReconnect() { }
+		}
+
+		[Fact]
+		public void AGameThatEndsWhileTheOpeningRollsEndsAfterTheMoveBeforeIt() {
+			var part = typeof(BackgammonServer.Server).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server);
+			part.GetType().GetField("random", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(part, new System.Random(3)); // the opening roll: Bob's 6 against Alice's 2
+			SignIn("1", Server.Store.NewSession(Server.Store.ById("1")));
+			StartAlice("bg_t180:0");
+			Assert.True(Until(() => Object.FindObjectsOfType<UILabel>().Any(l => l.text == "Now Matching..."), 20)); // Alice waits first, so she is White
+			var bob = new GameObject("bob").AddComponent<BGGameTCPIP>();
+			var lines = new StringBuilder();
+			bob.Delegate = new Client(bob, Server.Store.NewSession(Server.Store.ById("2")), (string)Server.Environment["public_key"], lines);
+			bob.Initialize();
+			Assert.True(Until(() => lines.ToString().Contains("game_start"), 20));
+			var resigned = new Backgammon();
+			resigned.InitGames();
+			bob.Send(new TCPIPSTmpMove(new Backgammon.MoveInfo("13/7", null), 10, null));
+			bob.Send(new TCPIPSLose(resigned, 0, TCPIPSLose.Kind.Resign));
+			Assert.True(Until(() => Object.FindObjectOfType<EndModalView>() != null, 30));
+			Assert.Equal(4, game.NumberOfPieces(13, true));
+			bob.StopProcess();
 		}
 
 		[Fact]

@@ -1,3 +1,6 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace Tests {
@@ -66,6 +69,24 @@ namespace Tests {
 			Assert.Equal("{\"cmd\":\"auto\",\"reconnect_id\":4}", tcpip.Numbered(new TCPIPSAuto(), 4));
 			Assert.Equal(4, tcpip.IdOf("{\"cmd\":\"dice\",\"reconnect_id\":3.6}"));
 			Assert.Equal(-1, tcpip.IdOf("{\"cmd\":\"nonce\",\"nonce\":\"n\"}"));
+		}
+
+		[Fact]
+		public void ALineSentBeforeTheConnectionGoesOutNumberedAndAClosedConnectionIsMadeAgain() {
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			var tcpip = new UnityEngine.GameObject("tcpip").AddComponent<BGGameTCPIP>();
+			tcpip.Send(new TCPIPSAuto());
+			tcpip.Initialize("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+			tcpip.StartProcess();
+			using (var first = listener.AcceptTcpClient()) {
+				Assert.Equal("{\"cmd\":\"auto\",\"reconnect_id\":0}", new StreamReader(first.GetStream()).ReadLine());
+			}
+			var again = listener.AcceptTcpClientAsync();
+			Assert.True(again.Wait(5000));
+			tcpip.StopProcess();
+			again.Result.Close();
+			listener.Stop();
 		}
 
 		class ReconnectIds : BGGameTCPIP {

@@ -931,7 +931,7 @@ public class TCPWatchGameSceneController : TCPGameSceneController, CasinoWindow.
 
 	private void Update()
 	{
-		if( Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape))
+		if( Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
 		{
 			RegisterCancel();
 		}

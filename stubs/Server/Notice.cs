@@ -88,9 +88,9 @@ namespace BackgammonServer {
 			}
 		}
 
-		// search_users ids <id> <id> ... | name <escaped name or *> [options without_me] | id <escaped id>
+		// search_users ids <id> <id> ... [options without_me] | name <escaped name or *> [options without_me] | id <escaped id>
 		IEnumerable<User> Search(User me, string[] a) {
-			if (a[2] == "ids") { return a.Skip(3).Select(store.ById).Where(u => u != null); }
+			if (a[2] == "ids") { return a.Skip(3).Select(store.ById).Where(u => u != null && !(u == me && a.Contains("without_me"))); }
 			string key = HttpUtility.UrlDecode(a[3]);
 			if (a[2] == "id") { return store.users.Where(u => u.id == key); }
 			return store.users.Where(u => (key == "*" || u.name.Contains(key, StringComparison.OrdinalIgnoreCase)) && !(u == me && a.Contains("without_me")));

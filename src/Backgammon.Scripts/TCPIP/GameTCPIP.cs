@@ -135,7 +135,7 @@ public abstract class GameTCPIP : ConcurrentBehaviour {
 					writer.Write(send_s + "\n");
 				}
 				else {
-                    unconnectedSendList.Add(s);
+                    unconnectedSendList.Add(send_s);
                 }
 			}
 		} catch (System.Exception)
@@ -219,7 +219,7 @@ public abstract class GameTCPIP : ConcurrentBehaviour {
                         string readed = reader.ReadLine();
                         if (readed == null)
 						{
-                            continue;
+                            throw new System.Exception();
 						}
                         Task.WaitAll(taskFactory.StartNew(recvOnMain (readed)));
 					}
@@ -237,7 +237,7 @@ public abstract class GameTCPIP : ConcurrentBehaviour {
 						taskFactory.StartNew(close1OnMain ());
 				}
 				sendHellowEnable = isConnect = false;
-				writer = null;
+				lock(lockobj) writer = null;
 				reader = null;
 			}
 		} // using

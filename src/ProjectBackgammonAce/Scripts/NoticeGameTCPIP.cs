@@ -83,6 +83,9 @@ public class NoticeGameTCPIP : GameTCPIP
 		foreach (string id in user_ids) {
 			ids += id + " ";
 		}
+		if (without_me) {
+			ids += "options without_me";
+		}
 		return SendWithCmdID(string.Format ("search_users ids {0}", ids));
 	}
 

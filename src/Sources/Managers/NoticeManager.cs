@@ -106,7 +106,7 @@ public class NoticeManager : SingletonMonoBehaviour<NoticeManager>, GameTCPIPDel
             CancelChallenge(challenging_id, challenging_user_id);
         }
         if (challenged) {
-            RejectChallenge(challenged_id, challenged_user_id, game_mode_name, "reject");
+            RejectChallenge(challenged_id, challenged_user_id, challenged_game_mode, "reject");
         }
 
         SetTelopAvatarAction(user_id);
@@ -118,6 +118,7 @@ public class NoticeManager : SingletonMonoBehaviour<NoticeManager>, GameTCPIPDel
         challenging_user_id = user_id;
 		string cmd_id = tcpip.SendCreateID("challenge_id");
         successStringObjectsCallbacks[cmd_id] = (challenge_id) => {
+            if (challenging_id != "challenging" || challenging_user_id != user_id) return;
             currentNoticeID = challenging_id = challenge_id;
             tcpip.SendChallenge(challenging_id, user_id, game_mode_name);
             AutoCancellShowAlert(0, 60, challenge_id, string.Empty, message, new String[] { "Cancel" }, (i) => {
@@ -316,6 +317,9 @@ public class NoticeManager : SingletonMonoBehaviour<NoticeManager>, GameTCPIPDel
     }
     public void RecvError(string cmd_id, string reason) {
         alert.Show(string.Empty, reason, new String[] { "OK" }, null);
+        if (errorCallbacks.ContainsKey(cmd_id) && errorCallbacks[cmd_id] != null) {
+            errorCallbacks[cmd_id](reason); ResetCmdID(cmd_id);
+        }
     }
     public void RecvAlert(string cmd_id, JSONObject json) {
         GeneralAlert.Show(json);

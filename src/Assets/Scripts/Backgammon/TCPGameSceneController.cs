@@ -1267,7 +1267,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
 
     protected override void UpdateUndoButtonStatus()
     {
-        if (!this.enabled) { return; }
+        if (!this.enabled || UndoButton == null) { return; }
 
         if (backgammon.IsYourTurn)
         {
@@ -1785,9 +1785,12 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
             {
                 setData();
             }
-            else
+            else if (preRollMoveQueue.Count == 0 || notUseQueue)
             {
                 EnqueueActionAndUpdatePreActionTime(action, 0.3f);
+            }
+            else
+            {
                 endAction = action;
                 preRollMoveQueue.Enqueue("e");
 
@@ -1986,7 +1989,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
     private void Update()
     {
         if (Application.platform == RuntimePlatform.Android
-            && Input.GetKey(KeyCode.Escape) && backgammon.gameState == Backgammon.GameState.None)
+            && Input.GetKeyDown(KeyCode.Escape) && backgammon.gameState == Backgammon.GameState.None)
         {
             RegisterCancel();
         }
