@@ -208,7 +208,7 @@ namespace Tests {
 			part.GetType().GetField("random", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(part, new System.Random(3)); // the opening roll: Bob's 6 against Alice's 2
 			SignIn("1", Server.Store.NewSession(Server.Store.ById("1")));
 			StartAlice("bg_t180:0");
-			Assert.True(Until(() => Object.FindObjectsOfType<UILabel>().Any(l => l.text == "Now Matching..."), 20)); // Alice waits first, so she is White
+			Assert.True(Until(() => ((IList)part.GetType().GetField("waiting", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(part)).Count == 1, 20)); // Alice waits at the server first, so she is White
 			var bob = new GameObject("bob").AddComponent<BGGameTCPIP>();
 			var lines = new StringBuilder();
 			bob.Delegate = new Client(bob, Server.Store.NewSession(Server.Store.ById("2")), (string)Server.Environment["public_key"], lines);

@@ -37,10 +37,11 @@ public class EventDispatcher : MonoBehaviour {
 }
 
 // The plug-in's managers are singletons: `instance` finds one or makes it on a GameObject of its own that outlives scene loads.
+// Off the loop's thread (a plug-in's finalizer) it hands back the last one: objects are made on the loop's thread only.
 public abstract class Singletone<T> : EventDispatcher where T : EventDispatcher {
 	static T _instance;
 	public static T instance { get {
-		if (_instance == null) {
+		if (_instance == null && Loop.IsLoopThread) {
 			_instance = Object.FindObjectOfType(typeof(T)) as T;
 			if (_instance == null) {
 				_instance = new GameObject(typeof(T).Name).AddComponent<T>();
