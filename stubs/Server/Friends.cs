@@ -1,4 +1,4 @@
-// Stand-in for the web server's friend routes (specs/servers.md §4.3): whom a user follows and who follows them (User.follows),
+// Stand-in for the web server's friend routes: whom a user follows and who follows them (User.follows),
 // following a user, and the name search of the search popups. Users come as {user_id, name, status (the notice state),
 // follow (whether the asking user follows them)}.
 using System;

@@ -1,4 +1,4 @@
-// The web server's part for my page and the ranking (servers.md §4.3, §4.4): a user's summary, record, dice and doubling
+// The web server's part for my page and the ranking: a user's summary, record, dice and doubling
 // statistics, cut-in collection and replay list, all computed from the finished games in the store; avatar, icon frame,
 // country and greeting settings; following; bonus codes; the ranking; the screenshots shared. Images are PNGs drawn here.
 using System;
@@ -33,7 +33,7 @@ namespace BackgammonServer {
 	public partial class Web {
 		static readonly string[] Modes = { "t600:0", "t180:0" };
 
-		// What a user's finished games tell, read from their records (servers.md §2.5).
+		// What a user's finished games tell, read from their records.
 		class Stats {
 			public List<GameRecord> games;
 			public int wins, doubles, takes, passes, rolls, maxMoney;

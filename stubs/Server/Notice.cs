@@ -1,4 +1,4 @@
-// Stand-in for the maker's notice server (specs/servers.md §3): "<cmd_id> <command> <args>" text lines on the LineServer
+// Stand-in for the maker's notice server: "<cmd_id> <command> <args>" text lines on the LineServer
 // transport. It keeps who is online and in which state, relays friend challenges and their answers, starts a friend match by
 // sending game_start with a new matching id to both players, answers user searches with users_info, and sends what is typed on
 // the server program's standard input (Announce): notices, alerts and errors, else telops.

@@ -1,4 +1,4 @@
-// Stand-in for the maker's game server, its watching part (specs/servers.md §2.6.7): a signed-in watcher gets the chosen
+// Stand-in for the maker's game server, its watching part: a signed-in watcher gets the chosen
 // game (or, with no game id, the latest running one and, once the watcher's board is set, a bet on it), its records so far
 // and then each new entry, the watchers' and bettors' counts; a bet is settled in the store when the game ends.
 using System.Collections.Generic;
