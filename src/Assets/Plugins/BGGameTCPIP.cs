@@ -17,8 +17,7 @@ public class BGGameTCPIP : GameTCPIP
 		var json = JSONObject.obj;
 		json.AddField( "cmd", "hello");
 		
-		string request_string = json.ToString();
-		return request_string;
+		return json.ToString();
 	}
 	
 	protected override int ReconnectID(string s)

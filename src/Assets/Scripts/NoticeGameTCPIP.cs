@@ -106,7 +106,7 @@ public class NoticeGameTCPIP : GameTCPIP
 
 	public void SendGetTelop()
 	{
-		SendWithCmdID (string.Format ("get_telop"));
+		SendWithCmdID ("get_telop");
 	}
 
 	public static void DidReceiveLineToDelegate(NoticeGameTCPIPDelegate d, string line)

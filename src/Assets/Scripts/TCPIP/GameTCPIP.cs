@@ -160,7 +160,7 @@ public abstract class GameTCPIP : ConcurrentBehaviour {
         int id = ReconnectID(recvText);
         if (id > -1)
         {
-            if ((int)ReconnectID(recvText) > recved_reconnect_id+0.5)
+            if (ReconnectID(recvText) > recved_reconnect_id+0.5)
             {
                 Delegate.DidReceiveLine(recvText);
                 recvs.Add(recvText);

@@ -23,7 +23,6 @@ public class TCPIPCommand
 
     public override string ToString ()
     {
-        string result = json.print ();
-        return result;
+        return json.print ();
     }
 }
