@@ -232,9 +232,9 @@ public abstract class GameTCPIP : ConcurrentBehaviour {
 				} else {
 					stop = true;
 					if (isConnect)
-						taskFactory.StartNew(close0OnMain());
+						taskFactory.StartNew(DidDisconnectOnMain());
 					else
-						taskFactory.StartNew(close1OnMain ());
+						taskFactory.StartNew(DidFailFirstConnectOnMain ());
 				}
 				sendHellowEnable = isConnect = false;
 				lock(lockobj) writer = null;
@@ -267,13 +267,13 @@ public abstract class GameTCPIP : ConcurrentBehaviour {
         yield return null;
     }
 
-    private IEnumerator close0OnMain()
+    private IEnumerator DidDisconnectOnMain()
     {
         Delegate.DidDisconnect();
         yield return null;
     }
 
-    private IEnumerator close1OnMain()
+    private IEnumerator DidFailFirstConnectOnMain()
     {
         Delegate.DidFailFirstConnect();
         yield return null;
