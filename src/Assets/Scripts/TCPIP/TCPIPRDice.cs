@@ -8,8 +8,8 @@ public class TCPIPRDice : TCPIPRecv
 
     public TCPIPRDice (JSONObject j) : base(j) {
         var dice = json["dice"].list;
-        int d0 = (int)((JSONObject)dice[0]).n;
-        int d1 = (int)((JSONObject)dice[1]).n;
+        int d0 = (int)dice[0].n;
+        int d1 = (int)dice[1].n;
 		string turn_id = json["turn"].str;
 
         this.TurnID = turn_id;

@@ -24,7 +24,7 @@ public class TCPIPRGameResult : TCPIPRecv
 
     public TCPIPRGameResult(JSONObject j) : base (j)
     {
-        SetData((string)Data.keys[0], (string)Data.keys[1]);
+        SetData(Data.keys[0], Data.keys[1]);
     }
 
     public TCPIPRGameResult(JSONObject j, string myID, string hisID) : base(j)

@@ -10,13 +10,13 @@ public class TCPIPRGameStart : TCPIPRecv {
     public string GameID = null;
 
     public TCPIPRGameStart(JSONObject j) : base(j) {
-        SetData((string)Data.keys[0], (string)Data.keys[1]);
+        SetData(Data.keys[0], Data.keys[1]);
     }
 
     public TCPIPRGameStart(JSONObject j, string playerID) : base(j) {
         string other_id = null;
-        string key0_id = (string)Data.keys[0];
-        string key1_id = (string)Data.keys[1];
+        string key0_id = Data.keys[0];
+        string key1_id = Data.keys[1];
         if( playerID == key0_id )
             other_id = key1_id;
         if( playerID == key1_id )
