@@ -38,7 +38,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
     private Queue<string> recvLines = new Queue<string>();
     private Queue<string> preRollMoveQueue = new Queue<string>();
 
-    private TCPIPSend s;
+    private TCPIPSend changeTurnSend;
     private Action endAction;
     private bool firstMove = true;
     protected bool IsSendAuto = false;
@@ -168,10 +168,9 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
         if (backgammon.IsYourUseTime)
         {
             string ba = backgammon.CurrentBestAction;
-            bool y = false;
-            y = autoBestActionActive && isActive && ba != "double" && ba != "pass" && ba != "take" && !(!backgammon.Contact() && ba == "roll" && isAutoBareoffEnabled);
+            bool doBestAction = autoBestActionActive && isActive && ba != "double" && ba != "pass" && ba != "take" && !(!backgammon.Contact() && ba == "roll" && isAutoBareoffEnabled);
 
-            if (y)
+            if (doBestAction)
             {
                 float delay = Math.Max(MinTimeSpanBestActino - (Time.realtimeSinceStartup - preActionTime), MinTime);
 
@@ -238,13 +237,13 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
     	GameMoneyManager gmm = SingletonMonoBehaviour<CurrentUser>.Instance.gameMoneyManager;
     	string ba = backgammon.CurrentBestAction;
 
-    	bool ty = ba == "double" || ba == "roll";
+    	bool isAction = ba == "double" || ba == "roll";
 
-    	if ((ty && gmm.CanAdbentActionAce()) || (!ty && gmm.CanAdbentReactionAce()))
+    	if ((isAction && gmm.CanAdbentActionAce()) || (!isAction && gmm.CanAdbentReactionAce()))
     	{
-    	    tcpip.Send(new TCPIPSAce(ty ? "action" : "reaction"), true);
+    	    tcpip.Send(new TCPIPSAce(isAction ? "action" : "reaction"), true);
     	    ShowTmpAceBrainEffect();
-    	    if (ty)
+    	    if (isAction)
     	    {
     		CountDownCurrentAce(gmm.CurrentAce, gmm.ActionAceCost, false);
     		SingletonMonoBehaviour<CurrentUser>.Instance.gameMoneyManager.AdbentActionAce();
@@ -349,11 +348,11 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
         endActionNeedRoll = false;
     }
 
-    private void OnActivate(bool h)
+    private void OnActivate(bool active)
     {
-        if (!autoBestActionActive && h && backgammon.HasBestAction() && backgammon.IsYourUseTime)
+        if (!autoBestActionActive && active && backgammon.HasBestAction() && backgammon.IsYourUseTime)
         {
-            autoBestActionActive = h;
+            autoBestActionActive = active;
             float delay = Math.Max(MinTimeSpanBestActino - (Time.realtimeSinceStartup - preActionTime), MinTime);
 
             StartCoroutine(GammonBestAction(delay));
@@ -361,7 +360,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
         }
         endActionNeedRoll = false;
 
-        autoBestActionActive = h;
+        autoBestActionActive = active;
     }
 
     private IEnumerator GammonBestAction(float delay)
@@ -463,14 +462,14 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
 
     protected override bool HighlightMovableAreaWIthFromPoint(int fromPoint, bool isBlack, int emp = -1)
     {
-        bool c = base.HighlightMovableAreaWIthFromPoint(fromPoint, isBlack, emp);
+        bool highlighted = base.HighlightMovableAreaWIthFromPoint(fromPoint, isBlack, emp);
 
 
-        if (c)
+        if (highlighted)
         {
             tcpip.Send(new TCPIPSTmpEffect(fromPoint), true);
         }
-        return c;
+        return highlighted;
     }
 
     protected void ShowEndTmpView(Backgammon.GameResult? whiteResult = null, Backgammon.ResultReason? reason = null)
@@ -801,10 +800,10 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
         }
 
         if(isYourTurnEnd){
-            s = new TCPIPSChangeTurn(backgammon);
+            changeTurnSend = new TCPIPSChangeTurn(backgammon);
 
             Action SendChangeTurn = () =>{
-                tcpip.Send(s,true);
+                tcpip.Send(changeTurnSend,true);
             };
 
             NoMoveActionId = backgammon.CurrentActionID;
