@@ -15,8 +15,8 @@ public class PieceMoveEffect : BoardEffectBase
 		ps = particleSystem;
 
 		if(effectTime >= 0){
-			ps.emissionRate = ps.emissionRate / (float)effectTime;
-			ps.startLifetime = (float)effectTime;
+			ps.emissionRate = ps.emissionRate / effectTime;
+			ps.startLifetime = effectTime;
 		}
 
 		ps.startColor = color;
