@@ -2496,7 +2496,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
     
 		Piece piece = (Piece)Instantiate(PiecePrefab);
 		if (BoardAtlas != null)
-	    		((UISprite)piece.GetComponent<UISprite>()).atlas = BoardAtlas;
+	    		piece.GetComponent<UISprite>().atlas = BoardAtlas;
 	    	if (!isBlack)
 	        		piece.GetComponent<UISprite>().spriteName = "piece_white";
     	
@@ -2536,7 +2536,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 			p.GetComponent<UISprite>().spriteName = "piece_white";
 		
 		if (BoardAtlas != null)
-	    		((UISprite)p.GetComponent<UISprite>()).atlas = BoardAtlas;
+	    		p.GetComponent<UISprite>().atlas = BoardAtlas;
 	    	
 	    	p.transform.parent = mainUIPanel.transform;
 	    	p.transform.position = lastPosition;
@@ -2565,7 +2565,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
     		  	
 		PieceOnGoal p = (PieceOnGoal)Instantiate(prefab);
 		if (BoardAtlas != null)
-	    		((UISprite)p.GetComponent<UISprite>()).atlas = BoardAtlas;
+	    		p.GetComponent<UISprite>().atlas = BoardAtlas;
 	    	
 		p.transform.parent = mainUIPanel.transform;
 		p.transform.position = frame[0];
