@@ -59,7 +59,7 @@ public class BGEffect : MonoBehaviour
 
     void Generate()
     {
-        if (type == 0)
+        if (type == Type.None)
         {
             if (currentBgEffect != null)
             {
