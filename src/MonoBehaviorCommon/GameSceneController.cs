@@ -2323,8 +2323,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 	
 	
 	private int ShowPointAreaEffects(int point){
-		int key = ShowPointAreaEffects(point, backgammon.IsBlackTurn());
-		return key;
+		return ShowPointAreaEffects(point, backgammon.IsBlackTurn());
 	}
 	
 	private IEnumerator FireEffectInfo(Hashtable[] effectInfos){
@@ -2515,9 +2514,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 	
 	private ArrayList PiecesOnBar(bool isBlack)
     	{
-    		ArrayList pieces = isBlack ? mBlackPiecesOnBar : mWhitePiecesOnBar;
-    	
-	    	return pieces;
+    		return isBlack ? mBlackPiecesOnBar : mWhitePiecesOnBar;
     	}
 	
 	private Piece AddPieceOnBoard(int point, bool isBlack)
@@ -2551,9 +2548,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
     	}
 	private ArrayList[] PiecesOnBoard(bool isBlack)
     	{
-    		ArrayList[] pieces = isBlack ? mBlackPiecesOnBoard : mWhitePiecesOnBoard;
-    	
-	    	return pieces;
+    		return isBlack ? mBlackPiecesOnBoard : mWhitePiecesOnBoard;
     	}
 	
 	
