@@ -239,9 +239,7 @@ public class BoardCoordinate : MonoBehaviour {
 		
 		Vector3 position = new Vector3(origin.x + size.x/2, origin.y + size.y/2, 0);
 
-		Vector3 result = pixelPositionToWorldPosition(position);
-
-		return result;
+		return pixelPositionToWorldPosition(position);
 	}
 
 	// 주사위가 멀리 날아간 위치
@@ -599,8 +597,7 @@ public class BoardCoordinate : MonoBehaviour {
 			return -1;
 		}
 		
-		int result = isBlack ? 25 - col : col;
-		return result;
+		return isBlack ? 25 - col : col;
 	}
 	
 	// point 영역의 world 좌표계 반환
