@@ -1099,13 +1099,13 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 	    	return diceEffect;
 	}
 		
-	private void DiceRollAndStop(DiceEffect dice0, int dnum, bool endaction){
+	private void DiceRollAndStop(DiceEffect dice, int dnum, bool endaction){
 		if(endaction){
-			dice0.EndRollAction = () => {
+			dice.EndRollAction = () => {
                 		DidRollAnimation();
 	    		};
 		}
-		dice0.RollAndStop(dnum);
+		dice.RollAndStop(dnum);
 	}
 	
 	protected static float START_DICE_ENDROLL_DELAY = 0.1f;
