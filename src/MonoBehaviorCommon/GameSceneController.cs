@@ -1737,11 +1737,11 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 			dice0.EraseFull();
 			dice1.EraseFull();
 			
-			int[] unUsedRollsCount = backgammon.UnusedRolls;
-			for(int i=0;i<unUsedRollsCount.Length;++i){
-				if(dice0.Number == unUsedRollsCount[i]){
+			int[] unusedRolls = backgammon.UnusedRolls;
+			for(int i=0;i<unusedRolls.Length;++i){
+				if(dice0.Number == unusedRolls[i]){
 					dice0.EraseNone();
-				}else if(dice1.Number == unUsedRollsCount[i]){
+				}else if(dice1.Number == unusedRolls[i]){
 					dice1.EraseNone();
 				}
 			}
