@@ -26,11 +26,7 @@ public class RectEffect : BoardEffectBase
 			lineWidth = scale.magnitude * 0.125f * 0.5f;
 		}
 
-		Vector2? size = new Vector2(scale.x, scale.y);
-		Vector2? offset = Vector2.zero;
-		Color? col = Color.white;
-		LineDirection dir = LineDirection.XY;
-		GetComponent<ParticleSystemRenderer>().mesh = MyMesh.GetRectMesh(lineWidth, size, offset, col, dir);
+		GetComponent<ParticleSystemRenderer>().mesh = MyMesh.GetRectMesh(lineWidth, new Vector2(scale.x, scale.y), Vector2.zero, Color.white, LineDirection.XY);
 	}
 	
 	// Update is called once per frame
