@@ -236,7 +236,7 @@ public class BotGameSceneController : GameSceneController {
             backgammon.Move (moveStrings [i]);
 
         }
-        yield return new WaitForSeconds(1.5f);
+        yield return new WaitForSeconds(BOT_FROM_MOVE_TO_END_DELAY);
         backgammon.ChangeTurn(0);
         yield return null;
     }
