@@ -1099,13 +1099,13 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 	    	return diceEffect;
 	}
 		
-	private void DiceRollAndStop(DiceEffect dice0, int dnum, bool endaction){
+	private void DiceRollAndStop(DiceEffect dice, int dnum, bool endaction){
 		if(endaction){
-			dice0.EndRollAction = () => {
+			dice.EndRollAction = () => {
                 		DidRollAnimation();
 	    		};
 		}
-		dice0.RollAndStop(dnum);
+		dice.RollAndStop(dnum);
 	}
 	
 	protected static float START_DICE_ENDROLL_DELAY = 0.1f;
@@ -1737,11 +1737,11 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 			dice0.EraseFull();
 			dice1.EraseFull();
 			
-			int[] unUsedRollsCount = backgammon.UnusedRolls;
-			for(int i=0;i<unUsedRollsCount.Length;++i){
-				if(dice0.Number == unUsedRollsCount[i]){
+			int[] unusedRolls = backgammon.UnusedRolls;
+			for(int i=0;i<unusedRolls.Length;++i){
+				if(dice0.Number == unusedRolls[i]){
 					dice0.EraseNone();
-				}else if(dice1.Number == unUsedRollsCount[i]){
+				}else if(dice1.Number == unusedRolls[i]){
 					dice1.EraseNone();
 				}
 			}
@@ -2323,8 +2323,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 	
 	
 	private int ShowPointAreaEffects(int point){
-		int key = ShowPointAreaEffects(point, backgammon.IsBlackTurn());
-		return key;
+		return ShowPointAreaEffects(point, backgammon.IsBlackTurn());
 	}
 	
 	private IEnumerator FireEffectInfo(Hashtable[] effectInfos){
@@ -2496,7 +2495,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
     
 		Piece piece = (Piece)Instantiate(PiecePrefab);
 		if (BoardAtlas != null)
-	    		((UISprite)piece.GetComponent<UISprite>()).atlas = BoardAtlas;
+	    		piece.GetComponent<UISprite>().atlas = BoardAtlas;
 	    	if (!isBlack)
 	        		piece.GetComponent<UISprite>().spriteName = "piece_white";
     	
@@ -2515,9 +2514,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 	
 	private ArrayList PiecesOnBar(bool isBlack)
     	{
-    		ArrayList pieces = isBlack ? mBlackPiecesOnBar : mWhitePiecesOnBar;
-    	
-	    	return pieces;
+    		return isBlack ? mBlackPiecesOnBar : mWhitePiecesOnBar;
     	}
 	
 	private Piece AddPieceOnBoard(int point, bool isBlack)
@@ -2536,7 +2533,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 			p.GetComponent<UISprite>().spriteName = "piece_white";
 		
 		if (BoardAtlas != null)
-	    		((UISprite)p.GetComponent<UISprite>()).atlas = BoardAtlas;
+	    		p.GetComponent<UISprite>().atlas = BoardAtlas;
 	    	
 	    	p.transform.parent = mainUIPanel.transform;
 	    	p.transform.position = lastPosition;
@@ -2551,9 +2548,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
     	}
 	private ArrayList[] PiecesOnBoard(bool isBlack)
     	{
-    		ArrayList[] pieces = isBlack ? mBlackPiecesOnBoard : mWhitePiecesOnBoard;
-    	
-	    	return pieces;
+    		return isBlack ? mBlackPiecesOnBoard : mWhitePiecesOnBoard;
     	}
 	
 	
@@ -2565,7 +2560,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
     		  	
 		PieceOnGoal p = (PieceOnGoal)Instantiate(prefab);
 		if (BoardAtlas != null)
-	    		((UISprite)p.GetComponent<UISprite>()).atlas = BoardAtlas;
+	    		p.GetComponent<UISprite>().atlas = BoardAtlas;
 	    	
 		p.transform.parent = mainUIPanel.transform;
 		p.transform.position = frame[0];
