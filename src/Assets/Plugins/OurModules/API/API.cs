@@ -169,8 +169,7 @@ namespace WebServerEnvironment{
 		public static string UserInfo(bool onLaunch)
 		{
 			string id = LoginInfo.Instance.id;
-			string url = Host.MakeSecurePath("user_info?id={0}&app_name={1}&bundle_version={2}&platform={3}&session_id={4}&unity=true&locale={5}&on_launch={6}&can_banner=true", new string[]{id, App.Name(), App.BundleVersion(), App.Platform(), LoginInfo.Instance.session, SingletonMonoBehaviour<SystemDataPlugin>.Instance.CountryCode(), onLaunch ? "true" : "false"});
-			return url;
+			return Host.MakeSecurePath("user_info?id={0}&app_name={1}&bundle_version={2}&platform={3}&session_id={4}&unity=true&locale={5}&on_launch={6}&can_banner=true", new string[]{id, App.Name(), App.BundleVersion(), App.Platform(), LoginInfo.Instance.session, SingletonMonoBehaviour<SystemDataPlugin>.Instance.CountryCode(), onLaunch ? "true" : "false"});
 		}
 		public static string SettingIconFrame(string icon_frame_id)
 		{
@@ -260,12 +259,10 @@ namespace WebServerEnvironment{
 			var bodyRaw = System.Text.Encoding.UTF8.GetBytes(j.ToString());
 			Dictionary<string,string> headers = new Dictionary<string,string>();
 			headers["Content-type"] = "application/json";
-			WWW www = new WWW(url, bodyRaw, headers);
-			return www;
+			return new WWW(url, bodyRaw, headers);
 		}
 
 		public static WWW SignUp(string callback, string name, string uuid, string password){
-			string path = callback;
 			JSONObject j = JSONObject.obj;
 			j.AddField("name", name);
 			j.AddField("platform", App.Platform());
@@ -277,9 +274,7 @@ namespace WebServerEnvironment{
 			var bodyRaw = System.Text.Encoding.UTF8.GetBytes(j.ToString());
 			Dictionary<string,string> headers = new Dictionary<string,string>();
 			headers["Content-type"] = "application/json";
-			WWW www = new WWW(path, bodyRaw, headers);
-			
-			return www;
+			return new WWW(callback, bodyRaw, headers);
 		}
 
 		public static WWW SignUPWithSNSWWW(string callback, string id, string name, string icon, string password, SNSUnit sns)
@@ -289,8 +284,6 @@ namespace WebServerEnvironment{
 
 		public static WWW SignUPWithSNSWWW(string callback, string id, string name, string icon, string password, SNSUnit[] snss)
 		{
-			string path = callback;
-			
 			JSONObject j = JSONObject.obj;
 			j.AddField("name", name);
 			j.AddField("icon_url", icon);
@@ -309,9 +302,7 @@ namespace WebServerEnvironment{
 			var bodyRaw = System.Text.Encoding.UTF8.GetBytes(j.ToString());
 			Dictionary<string,string> headers = new Dictionary<string,string>();
 			headers["Content-type"] = "application/json";
-			WWW www = new WWW(path, bodyRaw, headers);
-			
-			return www;
+			return new WWW(callback, bodyRaw, headers);
 		}
 		public static string PurchaseCallbackURL() {
 			return Host.MakeSecurePath("api/android_receipt");
