@@ -130,8 +130,7 @@ public class FacebookPlugin : SNSPluginMonoBehaviour<FacebookPlugin>, SNSPlugin
 
         public string GetAccessToken()
         {
-            string token = FB.AccessToken;
-            return token;
+            return FB.AccessToken;
         }
 
         public bool IsLogin ()
