@@ -19,8 +19,7 @@ public class WebViewPlugin : MonoBehaviour {
 	}
 
 	protected void ReceiveToUnityActionAndQuery(string path_and_query){
-		ToUnityURLNavigator UrlNavigator = this.toUnityURLNavigator();
-		UrlNavigator.LoadToUnityActionAndQuery(path_and_query);
+		this.toUnityURLNavigator().LoadToUnityActionAndQuery(path_and_query);
 	}
 
 	protected virtual void WillStart(){
