@@ -72,7 +72,7 @@ public class PollingInformation : SingletonMonoBehaviour<PollingInformation> {
 
 	public bool HasMochyGameId() { return !string.IsNullOrEmpty(MochyGameId); }
 
-	public string NextTodayBonusTimeSanString() {
+	public string NextTodayBonusTimeSpanString() {
 		var span = nextTodayBonusTime - DateTime.UtcNow;
 		return span > TimeSpan.Zero ? span.ToString(@"hh\:mm\:ss") : "00:00:00";
 	}

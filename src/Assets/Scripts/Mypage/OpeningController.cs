@@ -246,7 +246,7 @@ public class OpeningController : MonoBehaviour
 			NextSlotLabel.SetActive (true);
 			var debug = WebServerEnvironment.App.IsDebugEnvironment () ? "debug " : string.Empty;
 			VisitorsLabel.GetComponent<UILabel> ().text = debug + info.Visitors;
-			NextSlotLabel.GetComponent<UILabel> ().text = info.NextTodayBonusTimeSanString ();
+			NextSlotLabel.GetComponent<UILabel> ().text = info.NextTodayBonusTimeSpanString ();
 		} else {
 			VisitorsLabel.SetActive (false);
 			NextSlotLabel.SetActive (false);
