@@ -187,8 +187,8 @@ public class TwitterPlugin : SNSPluginMonoBehaviour<TwitterPlugin>, SNSPlugin
 				AndroidJavaObject uri = uriClass.CallStatic<AndroidJavaObject>("parse", imgPath);
 				intent.Call<AndroidJavaObject>("putExtra", "android.intent.extra.STREAM", uri);
 			}
-			AndroidJavaObject packageManager = intent.CallStatic<AndroidJavaObject>("createChooser", intent, "Sorry. Twitter app(official) not found.");
-			jo.Call("startActivity", packageManager);
+			AndroidJavaObject chooser = intent.CallStatic<AndroidJavaObject>("createChooser", intent, "Sorry. Twitter app(official) not found.");
+			jo.Call("startActivity", chooser);
 			intent.Dispose();
 			return false;
 		}
