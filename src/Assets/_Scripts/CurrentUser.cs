@@ -36,19 +36,19 @@ public class CurrentUser : SingletonMonoBehaviour<CurrentUser> {
 		}
 	}
 	
-	public static string FormatRanking(int level) {
-		if (level % 100 == 11 || level % 100 == 12 || level % 100 == 13) {
-			return string.Empty + level + "th";
+	public static string FormatRanking(int rank) {
+		if (rank % 100 == 11 || rank % 100 == 12 || rank % 100 == 13) {
+			return string.Empty + rank + "th";
 		}
-		switch (level % 10) {
+		switch (rank % 10) {
 		case 1:
-			return string.Empty + level + "st";
+			return string.Empty + rank + "st";
 		case 2:
-			return string.Empty + level + "nd";
+			return string.Empty + rank + "nd";
 		case 3:
-			return string.Empty + level + "rd";
+			return string.Empty + rank + "rd";
 		default:
-			return string.Empty + level + "th";
+			return string.Empty + rank + "th";
 		}
 	}
 	
