@@ -443,7 +443,7 @@ public class OpeningController : MonoBehaviour
 			.SimpleGetURL(WebServerEnvironment.API.NameSearch(search_name), delegate(WWW www) {
 			var search_response = new JSONObject(www.text);
 			if (!search_response["result"].b) {
-				new Alert().Show("Error", (search_response["errors"].list[0] as JSONObject).str, new string[]{"OK"}, null);
+				new Alert().Show("Error", search_response["errors"].list[0].str, new string[]{"OK"}, null);
 				return;
 			}
 			int index = 0;

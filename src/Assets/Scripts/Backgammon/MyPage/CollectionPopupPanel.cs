@@ -84,7 +84,7 @@ public class CollectionPopupPanel : MonoBehaviour {
     }
 
     for (var i = 0; i < json["user_infos"].list.Count; i++) {
-      var param = json["user_infos"].list[i] as JSONObject;
+      var param = json["user_infos"].list[i];
       foreach (var label in allLabels[i]) {
         label.gameObject.SetActive(true);
       }

@@ -25,7 +25,7 @@ public class DisplayUserList : MonoBehaviour
     {
         JSONObject json = new JSONObject(www.text);
         if (!json["result"].b) {
-            new Alert().Show("Error", (json["errors"].list[0] as JSONObject).str, new []{"OK"}, null);
+            new Alert().Show("Error", json["errors"].list[0].str, new []{"OK"}, null);
             return -1;
         }
         

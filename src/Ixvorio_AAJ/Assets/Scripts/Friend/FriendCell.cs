@@ -40,7 +40,7 @@ public class FriendCell : MonoBehaviour
 				owner.UpdateStatus(new string[]{UserId});
 			}
 			else {
-				new Alert().Show("Error", (json["errors"].list[0] as JSONObject).str, new string[]{"OK"}, null);
+				new Alert().Show("Error", json["errors"].list[0].str, new string[]{"OK"}, null);
 			}
 		});
 	}

@@ -189,7 +189,7 @@ public class MyInfoPanel : MyPagePanel {
 		}
 		else
 		{
-			new Alert().Show("Error", (json["errors"].list[0] as JSONObject).str, new string[]{"OK"}, null);
+			new Alert().Show("Error", json["errors"].list[0].str, new string[]{"OK"}, null);
 		}
 	}
 
