@@ -44,7 +44,7 @@ public class SettingPanel : MonoBehaviour
 		GameObject obj = GameObject.Instantiate(Resources.Load("SettingPopupContents")) as GameObject;
 		obj.transform.parent = anchor.gameObject.transform;
 
-		ModalPopup popup = ModalPopup.Show(anchor, obj);
+		ModalPopup.Show(anchor, obj);
 	}
 
 		#endregion Static Methods

@@ -264,9 +264,7 @@ public class OpeningController : MonoBehaviour
 			NewsLabel.SetActive (true);
 			if (currentNews != info.Message) {
 				currentNews = info.Message;
-				var dispMessage = currentNews;
-
-				NewsLabel.GetComponent<UILabel> ().text = dispMessage;
+				NewsLabel.GetComponent<UILabel> ().text = currentNews;
 			}
 		} else {
 			NewsLabel.SetActive (false);

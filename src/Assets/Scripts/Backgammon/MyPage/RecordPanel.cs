@@ -285,8 +285,7 @@ public class RecordPanel : MyPagePanel {
   
   public void GridButtonEvent(int index) {
     GameBGM.SoundEffect().PlayOK();
-    var json = effectJsons[index] as JSONObject;
-    var modal = ModalPopup.Show(anchor, collectionPopupPanel.gameObject, null, null);
+    ModalPopup.Show(anchor, collectionPopupPanel.gameObject, null, null);
     collectionPopupPanel.SetData(effectJsons, index);
   }
 
