@@ -23,7 +23,7 @@ namespace Tests {
 
 		void Title(bool launch = false) {
 			Loop.Reset();
-			typeof(OpeningController).GetField("isFristGetInformation", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, launch);
+			typeof(OpeningController).GetField("isFirstGetInformation", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, launch);
 			Scenes.Start(1, new Hashtable());
 			if (launch) { CurrentUser.Instance.firstLogin = true; }
 			Assert.True(Loop.RunUntil(() => Text("NameLabel") == "Alice" && !string.IsNullOrEmpty(Text("VisitorsLabel")), 10)); // the polled information came

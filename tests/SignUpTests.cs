@@ -18,7 +18,7 @@ namespace Tests {
 
 		void Start() {
 			// a fresh launch: the title's first information request is the launch's
-			typeof(OpeningController).GetField("isFristGetInformation", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
+			typeof(OpeningController).GetField("isFirstGetInformation", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
 			Scenes.Start(0, new Hashtable());
 			Assert.True(Loop.RunUntil(() => WebView != null && WebView.text != null, 10), "the sign-up page never came");
 		}

@@ -73,7 +73,7 @@ public class TCPWatchGameSceneController : TCPGameSceneController, CasinoWindow.
 		
 		gref.YourMoveLabel.SetActive(false);
 		gref.YourMoveCaptionLabel.SetActive(false);
-		NGUIUtilScalableUIRoot.SetUIRooltAspectFit(guiRoot, 1530f, 1000f);
+		NGUIUtilScalableUIRoot.SetUIRootAspectFit(guiRoot, 1530f, 1000f);
 
 		IsSendAuto = true;
 

@@ -60,7 +60,7 @@ public class OpeningController : MonoBehaviour
     PollingInformation info{
         get{ return PollingInformation.Instance; }
     }
-	static bool isFristGetInformation = true;
+	static bool isFirstGetInformation = true;
 
 
 	#region NotificationURL
@@ -136,14 +136,14 @@ public class OpeningController : MonoBehaviour
         SearchDraggablePanel.gameObject.SetActive (false);
         SearchPoopupContent.gameObject.SetActive (false);
 
-        if (isFristGetInformation)
+        if (isFirstGetInformation)
             GetInformationOnStart ();
         else {
             PollingInformation.Instance.GetInformation (null);
         	WebServerEnvironment.App.LoadSource ();
             AchievementCheck();
         }
-        isFristGetInformation = false;
+        isFirstGetInformation = false;
 
 
 		InvokeRepeating ("Polling", 0.01f, INVOKE_SPAN);

@@ -2,7 +2,7 @@
 using UnityEngine;
 
 public static class NGUIUtilScalableUIRoot {
-	public static void SetUIRooltAspectFit(UIRoot root, float designWidth, float designHeight) {
+	public static void SetUIRootAspectFit(UIRoot root, float designWidth, float designHeight) {
 		float screenAspect = (float)Screen.width / Screen.height;
 		root.scalingStyle = UIRoot.Scaling.FixedSize;
 		// a screen narrower than the design shows more height, so that the whole width fits

@@ -23,7 +23,7 @@ public class Alert {
 			Object.Destroy(go);
 		});
 	}
-	public void SetButtonBuckground(string[] spriteNames) {
+	public void SetButtonBackground(string[] spriteNames) {
 		if (spriteNames != null) {
 			alert.setSprite (spriteNames);
 		}

@@ -244,7 +244,7 @@ public class MyInfoPanel : MyPagePanel {
 				SingletonMonoBehaviour<NoticeManager>.Instance.Challenge(user_id, "bg_t180:0");
 			}
 		});
-		alert.SetButtonBuckground(new string[]{"alert_ok02", "alert_ok02"});
+		alert.SetButtonBackground(new string[]{"alert_ok02", "alert_ok02"});
 	}
 
 	public void AddFriend() {
