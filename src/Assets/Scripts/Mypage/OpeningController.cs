@@ -60,7 +60,7 @@ public class OpeningController : MonoBehaviour
     PollingInformation info{
         get{ return PollingInformation.Instance; }
     }
-	static bool isFristGetInformation = true;
+	static bool isFirstGetInformation = true;
 
 
 	#region NotificationURL
@@ -136,14 +136,14 @@ public class OpeningController : MonoBehaviour
         SearchDraggablePanel.gameObject.SetActive (false);
         SearchPoopupContent.gameObject.SetActive (false);
 
-        if (isFristGetInformation)
+        if (isFirstGetInformation)
             GetInformationOnStart ();
         else {
             PollingInformation.Instance.GetInformation (null);
         	WebServerEnvironment.App.LoadSource ();
             AchievementCheck();
         }
-        isFristGetInformation = false;
+        isFirstGetInformation = false;
 
 
 		InvokeRepeating ("Polling", 0.01f, INVOKE_SPAN);
@@ -264,9 +264,7 @@ public class OpeningController : MonoBehaviour
 			NewsLabel.SetActive (true);
 			if (currentNews != info.Message) {
 				currentNews = info.Message;
-				var dispMessage = currentNews;
-
-				NewsLabel.GetComponent<UILabel> ().text = dispMessage;
+				NewsLabel.GetComponent<UILabel> ().text = currentNews;
 			}
 		} else {
 			NewsLabel.SetActive (false);
@@ -443,7 +441,7 @@ public class OpeningController : MonoBehaviour
 			.SimpleGetURL(WebServerEnvironment.API.NameSearch(search_name), delegate(WWW www) {
 			var search_response = new JSONObject(www.text);
 			if (!search_response["result"].b) {
-				new Alert().Show("Error", (search_response["errors"].list[0] as JSONObject).str, new string[]{"OK"}, null);
+				new Alert().Show("Error", search_response["errors"].list[0].str, new string[]{"OK"}, null);
 				return;
 			}
 			int index = 0;

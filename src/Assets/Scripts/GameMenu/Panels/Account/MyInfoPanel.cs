@@ -189,7 +189,7 @@ public class MyInfoPanel : MyPagePanel {
 		}
 		else
 		{
-			new Alert().Show("Error", (json["errors"].list[0] as JSONObject).str, new string[]{"OK"}, null);
+			new Alert().Show("Error", json["errors"].list[0].str, new string[]{"OK"}, null);
 		}
 	}
 
@@ -244,7 +244,7 @@ public class MyInfoPanel : MyPagePanel {
 				SingletonMonoBehaviour<NoticeManager>.Instance.Challenge(user_id, "bg_t180:0");
 			}
 		});
-		alert.SetButtonBuckground(new string[]{"alert_ok02", "alert_ok02"});
+		alert.SetButtonBackground(new string[]{"alert_ok02", "alert_ok02"});
 	}
 
 	public void AddFriend() {
