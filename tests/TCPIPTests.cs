@@ -4,7 +4,7 @@ using System.Net.Sockets;
 using Xunit;
 
 namespace Tests {
-	// The game server's lines as servers.md §2 gives them, read by the client's classes; and what the client sends.
+	// The game server's lines, read by the client's classes; and what the client sends.
 	public class TCPIPTests : LoopTest {
 		const string GameStart = "{\"cmd\":\"game_start\",\"game_id\":\"g1\",\"data\":{"
 			+ "\"me\":{\"name\":\"Ann\",\"rating\":1500,\"win\":3,\"loss\":2,\"streak\":1,\"level\":2.5,\"greeting_message\":\"hi\",\"type\":\"human\",\"timelimit\":600,\"first_dice\":5,\"turn_timelimit\":30},"

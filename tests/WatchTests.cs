@@ -19,7 +19,7 @@ namespace Tests {
 	public class WatchTests : ServerTest {
 		static readonly BindingFlags Field = BindingFlags.NonPublic | BindingFlags.Instance;
 
-		// A player signed in on the game server (servers.md §2.3) and registered for a ten-minute game.
+		// A player signed in on the game server and registered for a ten-minute game.
 		sealed class Player : IDisposable {
 			readonly TcpClient tcp;
 			readonly StreamWriter writer;
