@@ -12,7 +12,7 @@ public class BGGameTCPIP : GameTCPIP
 		Send(send.json.ToString(), add_list);
 	}
 
-	protected override string SendHellowString()
+	protected override string SendHelloString()
 	{
 		var json = JSONObject.obj;
 		json.AddField( "cmd", "hello");

@@ -202,7 +202,7 @@ public class TCPWatchGameSceneController : TCPGameSceneController, CasinoWindow.
 
 
 
-	protected void DidRecieveRecord(JSONObject json)
+	protected void DidReceiveRecord(JSONObject json)
 	{
 		var recordValue = new TCPIPRecord(json);
 		if(indexOfReadCommands == 0)
@@ -427,7 +427,7 @@ public class TCPWatchGameSceneController : TCPGameSceneController, CasinoWindow.
 		}
 		else if( TCPIPRecord.IsYourJson(json) )
 		{
-			DidRecieveRecord(json);
+			DidReceiveRecord(json);
 		}
 		else if( TCPIPRWatchSupport.IsYourJson(json) )
 		{

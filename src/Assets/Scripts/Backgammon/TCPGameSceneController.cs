@@ -10,7 +10,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
 {
     private float preActionTime;
     private float MinTime = 0.02f;
-    private float MinTimeSpanBestActino = 0.6f;
+    private float MinTimeSpanBestAction = 0.6f;
     private float MinTimeSpanFromMoveToChangeTurn = 0.8f;
     private float MinTimeSpanDiceRoll = 0.03f;
     private float MinTimeSpanFromDiceRollToMove = 0.8f;
@@ -172,7 +172,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
 
             if (doBestAction)
             {
-                float delay = Math.Max(MinTimeSpanBestActino - (Time.realtimeSinceStartup - preActionTime), MinTime);
+                float delay = Math.Max(MinTimeSpanBestAction - (Time.realtimeSinceStartup - preActionTime), MinTime);
 
                 StartCoroutine(GammonBestAction(delay));
                 ProlongPreActionTime(delay);
@@ -303,7 +303,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
 
         if (backgammon.gameState == Backgammon.GameState.WhiteDoubleOrRoll)
         {
-            float delay = Math.Max(MinTimeSpanBestActino - (Time.realtimeSinceStartup - preActionTime), 0);
+            float delay = Math.Max(MinTimeSpanBestAction - (Time.realtimeSinceStartup - preActionTime), 0);
             preActionTime = Math.Max(Time.realtimeSinceStartup + delay, preActionTime);
 
             autoBestActionActive = true;
@@ -329,7 +329,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
                                 OnActivate();
                                 autoBestActionActive = true;
                             },
-                            MinTimeSpanBestActino);
+                            MinTimeSpanBestAction);
                     },
                     MinTimeSpanDiceRoll);
 
@@ -353,7 +353,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
         if (!autoBestActionActive && active && backgammon.HasBestAction() && backgammon.IsYourUseTime)
         {
             autoBestActionActive = active;
-            float delay = Math.Max(MinTimeSpanBestActino - (Time.realtimeSinceStartup - preActionTime), MinTime);
+            float delay = Math.Max(MinTimeSpanBestAction - (Time.realtimeSinceStartup - preActionTime), MinTime);
 
             StartCoroutine(GammonBestAction(delay));
             preActionTime = Math.Max(Time.realtimeSinceStartup + delay, preActionTime);

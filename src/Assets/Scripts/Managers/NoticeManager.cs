@@ -121,7 +121,7 @@ public class NoticeManager : SingletonMonoBehaviour<NoticeManager>, GameTCPIPDel
             if (challenging_id != "challenging" || challenging_user_id != user_id) return;
             currentNoticeID = challenging_id = challenge_id;
             tcpip.SendChallenge(challenging_id, user_id, game_mode_name);
-            AutoCancellShowAlert(0, 60, challenge_id, string.Empty, message, new String[] { "Cancel" }, (i) => {
+            AutoCancelShowAlert(0, 60, challenge_id, string.Empty, message, new String[] { "Cancel" }, (i) => {
                 CancelChallenge(challenge_id, user_id);
             });
         };
@@ -218,7 +218,7 @@ public class NoticeManager : SingletonMonoBehaviour<NoticeManager>, GameTCPIPDel
         SetTelopAvatarAction(user_id);
 		string icon_url = WebServerEnvironment.API.UserIcon(user_id);
         string gameTypeTxt = game_mode_name == "bg_t180:0" ? "(3min)" : "(10min)";
-        AutoCancellShowAlert(1, 60, challenge_id, name, "You are now requested to play" + gameTypeTxt, new String[] { "Accept", "Reject" }, (i) => {
+        AutoCancelShowAlert(1, 60, challenge_id, name, "You are now requested to play" + gameTypeTxt, new String[] { "Accept", "Reject" }, (i) => {
             if (i == 0) {
                 acceptAction();
             }
@@ -390,12 +390,12 @@ public class NoticeManager : SingletonMonoBehaviour<NoticeManager>, GameTCPIPDel
 
     private NoticeAlert alert = null;
 
-    private void AutoCancellShowAlert(int i, float t, string id, string title, string message, string[] buttonTitles, Action<int> callback) {
+    private void AutoCancelShowAlert(int i, float t, string id, string title, string message, string[] buttonTitles, Action<int> callback) {
         alert.Show(title, message + "\n\n" + t, buttonTitles, callback);
         alert.Id = id;
-        StartCoroutine(CountDownCoroutin(i,t, id, title, message, callback));
+        StartCoroutine(CountDownCoroutine(i,t, id, title, message, callback));
     }
-    private IEnumerator CountDownCoroutin(int i,float t, string id, string title, string message, Action<int> callback) {
+    private IEnumerator CountDownCoroutine(int i,float t, string id, string title, string message, Action<int> callback) {
         while (t >= 0) {
             yield return new WaitForSeconds(1);
             --t;

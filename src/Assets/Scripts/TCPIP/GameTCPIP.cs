@@ -109,13 +109,13 @@ public abstract class GameTCPIP : ConcurrentBehaviour {
         thread = null;
     }
     // only for logic control: to reconnect, etc.
-	protected virtual string SendHellowString(){
+	protected virtual string SendHelloString(){
 		return "hello";
 	}
     void SendHello()
     {
     	if (!sendHellowEnable) return ;
-		Send(SendHellowString());
+		Send(SendHelloString());
     }
 
     protected void Send(string s, bool add_list = true)
@@ -125,7 +125,7 @@ public abstract class GameTCPIP : ConcurrentBehaviour {
 		{	
 			lock(lockobj)
 			{
-				if (add_list && SendHellowString() != s)
+				if (add_list && SendHelloString() != s)
 				{
 					send_s = ConvertRawToSend(s, sends.Count);
 				}
@@ -142,7 +142,7 @@ public abstract class GameTCPIP : ConcurrentBehaviour {
 		{
 			StopProcess();
 		}
-		if (add_list && SendHellowString() != s)
+		if (add_list && SendHelloString() != s)
 		{
 			sends.Add(send_s);
 		}

@@ -2,10 +2,10 @@ using UnityEngine;
 
 public class TCPIPSReaction : TCPIPSend
 {
-	public TCPIPSReaction( Backgammon backgaammon, bool isTake )
+	public TCPIPSReaction( Backgammon backgammon, bool isTake )
 	{
 		json.AddField("cmd", "reaction");
 		json.AddField("action", isTake ? "take" : "pass");
-		json.AddField("timelimit",backgaammon.PlayerTime);
+		json.AddField("timelimit",backgammon.PlayerTime);
 	}
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class TCPIPSTmpHighlight : TCPIPSend 
 {
-	public TCPIPSTmpHighlight(Backgammon backgaammon, int fromPoint) {
+	public TCPIPSTmpHighlight(Backgammon backgammon, int fromPoint) {
 		json.AddField("cmd", "highlight");
 		json.AddField("fromPoint", fromPoint);
 	}
