@@ -260,7 +260,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 								}else{
 									
 									int inSensitivityFromPoint = boardCoordinate.NearestValidPoint(toPointRaw, backgammon.MovableFromPointsWithoutBackMove(), piece.PressPositionWhenPressDown, isBlack);
-									if(inSensitivityFromPoint != -1 && HighlightMovableAreaWIthFromPoint(inSensitivityFromPoint, isBlack, -1)){
+									if(inSensitivityFromPoint != -1 && HighlightMovableAreaWithFromPoint(inSensitivityFromPoint, isBlack, -1)){
 										
 										TapInPiece(inSensitivityFromPoint, (Piece)Pieces(inSensitivityFromPoint)[Pieces(inSensitivityFromPoint).Count-1]);
 										
@@ -290,7 +290,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 			backgammon.DwimMove(tapPoint);
 		}else{
 		
-			if(HighlightMovableAreaWIthFromPoint(tapPoint, piece.IsBlack)){
+			if(HighlightMovableAreaWithFromPoint(tapPoint, piece.IsBlack)){
 				effectIDs.Add(piece.Highlight());
 				tapSelectFromPoint = tapPoint;
 			}else{
@@ -471,7 +471,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 			
 			int fromPoint = boardCoordinate.Point(piece.positionWhenPressDown, piece.IsBlack);
 			
-			HighlightMovableAreaWIthFromPoint(fromPoint, piece.IsBlack);
+			HighlightMovableAreaWithFromPoint(fromPoint, piece.IsBlack);
 		}
 	}
 
@@ -825,7 +825,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 	public virtual void DidActiveBestAction(bool isActive, Backgammon backgammon){ 
 		
 	}
-	public virtual void DidSetBestAction(int acionid, Backgammon backgammon){ 
+	public virtual void DidSetBestAction(int actionid, Backgammon backgammon){ 
 		
 	}
     
@@ -1927,7 +1927,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 	}
 	
 	
-	private bool HighlightMovableAreaWIthFromPoint(int[] points, bool isBlack, Color areaColor, Color pointColor, List<int> ignorePoints, int useRollfromPoint = -1){
+	private bool HighlightMovableAreaWithFromPoint(int[] points, bool isBlack, Color areaColor, Color pointColor, List<int> ignorePoints, int useRollfromPoint = -1){
 		bool exists = false;
 		foreach(int p in points){
 			if(ignorePoints.Contains(p)){
@@ -1957,7 +1957,7 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 		return false;
 	}
 	
-	protected virtual bool HighlightMovableAreaWIthFromPoint(int fromPoint, bool isBlack, int emp = -1){
+	protected virtual bool HighlightMovableAreaWithFromPoint(int fromPoint, bool isBlack, int emp = -1){
 		
 		if(isBlack != backgammon.IsBlackTurn()){
 			return false;
@@ -1973,13 +1973,13 @@ public class GameSceneController : MonoBehaviour, Backgammon.BackGammonDelegate,
 
 		List<int> ignore = new List<int>();
 		
-		exists |= HighlightMovableAreaWIthFromPoint(backgammon.MovableToPointsWithOneDice(fromPoint), isBlack, areaColor, pointColor, ignore, fromPoint);
+		exists |= HighlightMovableAreaWithFromPoint(backgammon.MovableToPointsWithOneDice(fromPoint), isBlack, areaColor, pointColor, ignore, fromPoint);
 		
-		exists |= HighlightMovableAreaWIthFromPoint(backgammon.MovableToPointsWithMoreTwoDice(fromPoint), isBlack, areaColor, pointColor, ignore, fromPoint);
+		exists |= HighlightMovableAreaWithFromPoint(backgammon.MovableToPointsWithMoreTwoDice(fromPoint), isBlack, areaColor, pointColor, ignore, fromPoint);
 		
-		exists |= HighlightMovableAreaWIthFromPoint(backgammon.BackToPoints(fromPoint), isBlack, areaColor2, pointColor2, ignore);
+		exists |= HighlightMovableAreaWithFromPoint(backgammon.BackToPoints(fromPoint), isBlack, areaColor2, pointColor2, ignore);
 		
-		exists |= HighlightMovableAreaWIthFromPoint(backgammon.BackForwardToPoints(fromPoint), isBlack, areaColor2, pointColor2, ignore);
+		exists |= HighlightMovableAreaWithFromPoint(backgammon.BackForwardToPoints(fromPoint), isBlack, areaColor2, pointColor2, ignore);
 		
 		if(emp != -1){ // base point
 			ShowPointAreaEffects(emp, isBlack, areaColor2, false, true);

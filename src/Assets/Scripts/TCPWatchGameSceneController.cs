@@ -562,7 +562,7 @@ public class TCPWatchGameSceneController : TCPGameSceneController, CasinoWindow.
 			var scale = dice0.gameObject.transform.lossyScale.y;
 			dice.transform.localScale = boardCoordinate.LossyScaleToLocalScale(new Vector3(scale, scale, scale));
 
-			dice.transform.position = boardCoordinate.WorldPostionOfDice(dice.left, blacks[i]);
+			dice.transform.position = boardCoordinate.WorldPositionOfDice(dice.left, blacks[i]);
 			dice.GoPositionNoAnime(blacks[i]);
 			{
 				diceInCenter.Add(dice.gameObject);

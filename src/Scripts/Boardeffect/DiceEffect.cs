@@ -152,7 +152,7 @@ public class DiceEffect : MonoBehaviour
 
     public void GoPosition(bool isBlack)
     {
-        GoPosition(board.WorldPostionOfDice(left, isBlack));
+        GoPosition(board.WorldPositionOfDice(left, isBlack));
     }
 
     void GoPositionEnd()
@@ -168,7 +168,7 @@ public class DiceEffect : MonoBehaviour
     public void GoPositionNoAnime(bool isBlack)
     {
         iTween.Stop(BaseGameObject);
-        BaseGameObject.transform.position = board.WorldPostionOfDice(left, isBlack);
+        BaseGameObject.transform.position = board.WorldPositionOfDice(left, isBlack);
     }
 
     public void RollAndStop(int num)
@@ -205,7 +205,7 @@ public class DiceEffect : MonoBehaviour
 
     public void ThrowDice()
     {
-        ThrowDice(board.WorldPositionOfThrow(isBlack), board.WorldPostionOfDice(left, isBlack));
+        ThrowDice(board.WorldPositionOfThrow(isBlack), board.WorldPositionOfDice(left, isBlack));
     }
 
     public void TmpHighlight(float time = 1)

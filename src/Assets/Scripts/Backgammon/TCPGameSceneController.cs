@@ -453,16 +453,16 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
         base.DismissAllEffect(immediately);
     }
 
-    private bool HighlightMovableAreaWIthFromPointNoSend(int fromPoint, bool isBlack, int emp = -1)
+    private bool HighlightMovableAreaWithFromPointNoSend(int fromPoint, bool isBlack, int emp = -1)
     {
         HighlightTopPiece(fromPoint);
 
-        return base.HighlightMovableAreaWIthFromPoint(fromPoint, isBlack, emp);
+        return base.HighlightMovableAreaWithFromPoint(fromPoint, isBlack, emp);
     }
 
-    protected override bool HighlightMovableAreaWIthFromPoint(int fromPoint, bool isBlack, int emp = -1)
+    protected override bool HighlightMovableAreaWithFromPoint(int fromPoint, bool isBlack, int emp = -1)
     {
-        bool highlighted = base.HighlightMovableAreaWIthFromPoint(fromPoint, isBlack, emp);
+        bool highlighted = base.HighlightMovableAreaWithFromPoint(fromPoint, isBlack, emp);
 
 
         if (highlighted)
@@ -1614,7 +1614,7 @@ public class TCPGameSceneController : GameSceneController, GameTCPIPDelegate
                             {
                                 RemoveAllNullPiece();
                                 DismissAllEffectNoSend();
-                                HighlightMovableAreaWIthFromPointNoSend(fromPoint, backgammon.IsBlackTurn(), -1);
+                                HighlightMovableAreaWithFromPointNoSend(fromPoint, backgammon.IsBlackTurn(), -1);
                             },
                             0.01f);
                     }

@@ -254,7 +254,7 @@ public class BoardCoordinate : MonoBehaviour {
 		}
 	}
 
-	public Vector3 WorldPostionOfDice(bool left, bool black) {
+	public Vector3 WorldPositionOfDice(bool left, bool black) {
 		Vector2 origin, size;
 		
 		if(black) {
@@ -278,7 +278,7 @@ public class BoardCoordinate : MonoBehaviour {
 
 	}
 
-	public Vector2 WorldPostionOfDoublingCenter() {
+	public Vector2 WorldPositionOfDoublingCenter() {
 		Vector3 position = new Vector3(BarOrigin.x + BarSize.x / 2, BarOrigin.y + BarSize.y / 2, 0);
 		return pixelPositionToWorldPosition(position);
 	}
@@ -724,11 +724,11 @@ public class BoardCoordinate : MonoBehaviour {
 	// pixel 단위 size를 world 단위로
 	Vector3 pixelSizeToWorldScale(Vector2 size) {
 		
-		Vector3 caculatedsize = new Vector3(0, 0);
-		caculatedsize.x = size.x / Width * boardGameObject.transform.lossyScale.x;
-		caculatedsize.y = size.y / Height * boardGameObject.transform.lossyScale.y;
+		Vector3 calculatedSize = new Vector3(0, 0);
+		calculatedSize.x = size.x / Width * boardGameObject.transform.lossyScale.x;
+		calculatedSize.y = size.y / Height * boardGameObject.transform.lossyScale.y;
 		
-		return caculatedsize;
+		return calculatedSize;
 	}
 
 	//lossy size를 받아서 개체의 local size로 바꾸어 줌

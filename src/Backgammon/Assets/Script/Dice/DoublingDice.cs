@@ -55,7 +55,7 @@ public class DoublingDice : MonoBehaviour
 	
 	float DistanceOfCenter()
 	{
-		return Mathf.Abs( transform.position.y - Board.WorldPostionOfDoublingCenter().y);
+		return Mathf.Abs( transform.position.y - Board.WorldPositionOfDoublingCenter().y);
 	}
 	
 	float DistanceOfTop()
@@ -119,7 +119,7 @@ public class DoublingDice : MonoBehaviour
 	
 	Vector3 CenterPosition()
 	{
-		Vector3 pos = Board.WorldPostionOfDoublingCenter();
+		Vector3 pos = Board.WorldPositionOfDoublingCenter();
 		pos.z = transform.position.z;
 		return pos;
 	}
