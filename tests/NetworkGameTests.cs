@@ -67,7 +67,7 @@ namespace Tests {
 
 		// The player on turn plays one die at a time (Bob's points are the mover's, as on his screen), then ends the turn.
 		void PlayTurn(bool black) {
-			if (black) { Bob("screen", () => bobSays.ToString().Contains("UndoButton/Label")); }
+			if (black) { Bob("screen", () => { lock (bobSays) { return bobSays.ToString().Contains("UndoButton/Label"); } }); }
 			else { Assert.True(Until(() => Object.FindObjectsOfType<Piece>().Any(p => !p.IsBlack && p.Enabled()), 30)); }
 			while (!game.CanChangeTurn()) {
 				int from = game.MovableFromPointsWithoutBackMove()[0], to = game.MovableToPointsWithOneDice(from)[0], moved = game.turns[from];
@@ -103,7 +103,7 @@ namespace Tests {
 				Assert.True(UICamera.Click(GameObject.Find("PassButton")));
 			}
 			Assert.True(Until(() => Object.FindObjectsOfType<UILabel>().Any(l => l.text == "Pass" && l.gameObject.activeInHierarchy), 20));
-			Bob("screen", () => Regex.IsMatch(bobSays.ToString(), "WinNameLabel .* \"Pass\""));
+			Bob("screen", () => { lock (bobSays) { return Regex.IsMatch(bobSays.ToString(), "WinNameLabel .* \"Pass\""); } });
 
 			var record = Server.Store.games.Last();
 			Assert.False(record.running);
@@ -131,7 +131,7 @@ namespace Tests {
 			bob.WaitForExit();
 			lock (bobSays) { bobSays.Clear(); }
 			StartBob();
-			Bob("screen", () => Regex.IsMatch(bobSays.ToString(), "BlackNameLabel .* \"Alice\""));
+			Bob("screen", () => { lock (bobSays) { return Regex.IsMatch(bobSays.ToString(), "BlackNameLabel .* \"Alice\""); } });
 			PlayTurn(true);
 			Assert.Same(record, Server.Store.games.Last());
 			Assert.True(record.running);
