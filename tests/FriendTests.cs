@@ -112,7 +112,7 @@ namespace Tests {
 			GameObject.Find("NameInput").GetComponent<UIInput>().text = "bo";
 			Click("SearchButton");
 			Click("FindFriendPopup(Clone)/FriendList/FriendGrid/FriendCell/FollowButton");
-			lock (Server.Store) Assert.Equal(new[] { "2" }, Server.Store.ById("1").follows);
+			Assert.True(Until(() => { lock (Server.Store) return Server.Store.ById("1").follows.SequenceEqual(new[] { "2" }); }));
 			Click("CloseButton");
 			Assert.True(Shows("1 Following"));
 			Assert.Contains("Bob", Labels());

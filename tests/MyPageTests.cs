@@ -49,9 +49,10 @@ namespace Tests {
 			Assert.Equal("1625", Label("BestRatingLabel3min"));
 			Assert.Equal("0.050", Label("ErrorRateLabel3min"));
 			Assert.Equal("-500", Label("EarnedChipsLabel"));
-			Assert.Equal("1/2", Label("EffectGetCountLabel")); // the seeded game showed the first cut-in
+			Assert.True(Loop.RunUntil(() => Label("EffectGetCountLabel") == "1/2", 10)); // the seeded game showed the first cut-in
 
 			Click("ReplayTab");
+			Assert.True(Loop.RunUntil(() => GameObject.Find("List/LeftNameLabel")?.GetComponent<UILabel>().text == "Alice", 10));
 			Click("Click3min");
 			Assert.True(Loop.RunUntil(() => GameObject.Find("List/LeftNameLabel")?.GetComponent<UILabel>().text == "Bob", 10));
 			Assert.Equal("1490", Label("List/LeftRatingLabel"));
